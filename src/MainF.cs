@@ -12,7 +12,6 @@ using System.Threading;
 using System.Windows.Forms;
 using TorraRo.Efts;
 using TorraRo.FiscalFiles;
-using TorraRo.Properties;
 using TorraRo.Service;
 using Microsoft.Win32;
 
@@ -304,10 +303,9 @@ namespace TorraRo
             try
             {
                 String sServiceAddress = miServiceHelper.GetServiceAddress(_Setup.ServiceUrl);
-                _ServiceHost = new WebServiceHost(typeof(miTorraRoServiceHost), new Uri(sServiceAddress));
+                _ServiceHost = new ServiceHost(typeof(miTorraRoServiceHost), new Uri(sServiceAddress));
                 ServiceMetadataBehavior smBehavior = new ServiceMetadataBehavior();
                 smBehavior.HttpGetEnabled = true;
-                smBehavior.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
                 _ServiceHost.Description.Behaviors.Add(smBehavior);
                 _ServiceHost.AddServiceEndpoint(typeof(IMetadataExchange), MetadataExchangeBindings.CreateMexHttpBinding(), "MEX");
 

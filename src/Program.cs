@@ -43,11 +43,11 @@ namespace TorraRo
                             setup.FiscalSetup.ConnectionType == FiscalFiles.miFiscalConnectionTypeEnum.Ethernet &&
                             !string.IsNullOrEmpty(setup.FiscalSetup.IPAddress);
 
-                        bool usbOk = setup.FiscalSetup.ConnectionType == FiscalFiles.miFiscalConnectionTypeEnum.USB &&
+                        bool usbOk = setup.FiscalSetup.ConnectionType == FiscalFiles.miFiscalConnectionTypeEnum.Serial &&
                             setup.FiscalSetup.Port > 0;
 
                         // Initialisation runs only for a complete configuration: Ethernet needs a
-                        // serial number and IP address, USB needs a port above zero.
+                        // serial number and IP address, Serial needs a port above zero.
                         if (ethernetOk || usbOk)
                         {
                             FiscalFiles.ImiFiscalMethods fiscal =

@@ -215,7 +215,7 @@ namespace TorraRo
             // btnDelete
             // 
             this.btnDelete.BackColor = System.Drawing.SystemColors.ButtonFace;
-            this.btnDelete.Image = global::TorraRo.Properties.Resources.Delete;
+            this.btnDelete.Image = global::TorraRo.Resources.Delete;
             resources.ApplyResources(this.btnDelete, "btnDelete");
             this.btnDelete.Name = "btnDelete";
             this.toolTip1.SetToolTip(this.btnDelete, resources.GetString("btnDelete.ToolTip"));
@@ -225,7 +225,7 @@ namespace TorraRo
             // btnAdd
             // 
             this.btnAdd.BackColor = System.Drawing.SystemColors.ButtonFace;
-            this.btnAdd.Image = global::TorraRo.Properties.Resources.Add;
+            this.btnAdd.Image = global::TorraRo.Resources.Add;
             resources.ApplyResources(this.btnAdd, "btnAdd");
             this.btnAdd.Name = "btnAdd";
             this.toolTip1.SetToolTip(this.btnAdd, resources.GetString("btnAdd.ToolTip"));
@@ -318,7 +318,7 @@ namespace TorraRo
             // btnBackupDir
             // 
             this.btnBackupDir.BackColor = System.Drawing.SystemColors.ButtonFace;
-            this.btnBackupDir.Image = global::TorraRo.Properties.Resources.folder_16x16;
+            this.btnBackupDir.Image = global::TorraRo.Resources.folder_16x16;
             resources.ApplyResources(this.btnBackupDir, "btnBackupDir");
             this.btnBackupDir.Name = "btnBackupDir";
             this.toolTip1.SetToolTip(this.btnBackupDir, resources.GetString("btnBackupDir.ToolTip"));
@@ -328,7 +328,7 @@ namespace TorraRo
             // btnSignDir
             // 
             this.btnSignDir.BackColor = System.Drawing.SystemColors.ButtonFace;
-            this.btnSignDir.Image = global::TorraRo.Properties.Resources.folder_16x16;
+            this.btnSignDir.Image = global::TorraRo.Resources.folder_16x16;
             resources.ApplyResources(this.btnSignDir, "btnSignDir");
             this.btnSignDir.Name = "btnSignDir";
             this.toolTip1.SetToolTip(this.btnSignDir, resources.GetString("btnSignDir.ToolTip"));

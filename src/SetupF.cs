@@ -30,7 +30,7 @@ namespace TorraRo
         public SetupF()
         {
             InitializeComponent();
-            Icon = global::TorraRo.Properties.Resources.esmart;
+            Icon = global::TorraRo.Resources.esmart;
         }
 
         /// <summary>
@@ -53,9 +53,9 @@ namespace TorraRo
             this.bsLangs.DataSource = this._Langs;
 
             this._LogLevels = new miComboClass();
-            this._LogLevels.Add(new miComboItem("0", Properties.Resources.sErrorLogNo));
-            this._LogLevels.Add(new miComboItem("1", Properties.Resources.sErrorLogYes));
-            this._LogLevels.Add(new miComboItem("2", Properties.Resources.sErrorLogDetail));
+            this._LogLevels.Add(new miComboItem("0", Resources.sErrorLogNo));
+            this._LogLevels.Add(new miComboItem("1", Resources.sErrorLogYes));
+            this._LogLevels.Add(new miComboItem("2", Resources.sErrorLogDetail));
             this.bsLogLevels.DataSource = this._LogLevels;
 
             this._FiscalKinds = new miComboClass();
@@ -177,9 +177,9 @@ namespace TorraRo
         private void FixDeviceInfoMessage(short kind)
         {
             if (kind == miFiscalHelper.FiscalKind_ALGOBOX)
-                lblDeviceInfoMessage.Text = Properties.Resources.sDeviceInfoAlgobox;
+                lblDeviceInfoMessage.Text = Resources.sDeviceInfoAlgobox;
             else if(kind == miFiscalHelper.FiscalKind_DIGINET)
-                lblDeviceInfoMessage.Text = Properties.Resources.sDeviceInfoDiginet;
+                lblDeviceInfoMessage.Text = Resources.sDeviceInfoDiginet;
         }
 
         private void CtrlGsisAutoSfile_CheckedChanged(object sender, EventArgs e)
@@ -345,7 +345,7 @@ namespace TorraRo
                 {
                     if (Setup.FiscalSetup.Kind == miFiscalHelper.FiscalKind_DIGINET && Setup.FiscalSetup.ConnectionType == miFiscalConnectionTypeEnum.Serial)
                     {
-                        MessageBox.Show(Properties.Resources.sDiginetOnlyEthernet, label5.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(Resources.sDiginetOnlyEthernet, label5.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.Cancel = true;
                         return;
                     }
@@ -358,7 +358,7 @@ namespace TorraRo
                     // fiscal device is chosen.
                     if (Setup.FiscalSetup.Kind > -1 && Setup.FiscalSetup.Port == 0)
                     {
-                        MessageBox.Show(Properties.Resources.sFiscalSerialPortNotDefined, tabFiscalDevice.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(Resources.sFiscalSerialPortNotDefined, tabFiscalDevice.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.Cancel = true;
                         return;
                     }
@@ -369,7 +369,7 @@ namespace TorraRo
                     Setup.FiscalSetup.Port = 0;
                     if (Setup.FiscalSetup.Kind > -1 && String.IsNullOrEmpty(Setup.FiscalSetup.IPAddress))
                     {
-                        MessageBox.Show(Properties.Resources.sFiscalIpNotDefined, tabFiscalDevice.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(Resources.sFiscalIpNotDefined, tabFiscalDevice.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.Cancel = true;
                         return;
                     }
@@ -379,7 +379,7 @@ namespace TorraRo
                 // set.
                 if (bAsFiscalCompany && !String.IsNullOrEmpty(ctrlFiscalBackupDir.Text) && !System.IO.Directory.Exists(ctrlFiscalBackupDir.Text))
                 {
-                    MessageBox.Show(String.Format(Properties.Resources.sDirNotExists, ctrlFiscalBackupDir.Text), lblBackupDir.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(String.Format(Resources.sDirNotExists, ctrlFiscalBackupDir.Text), lblBackupDir.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     e.Cancel = true;
                     return;
                 }
@@ -399,7 +399,7 @@ namespace TorraRo
                 
                 if (bAsFiscalCompany && !String.IsNullOrEmpty(ctrlFiscalSignDir.Text) && !System.IO.Directory.Exists(ctrlFiscalSignDir.Text))
                 {
-                    MessageBox.Show(String.Format(Properties.Resources.sDirNotExists, ctrlFiscalSignDir.Text), lblSignatureDir.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(String.Format(Resources.sDirNotExists, ctrlFiscalSignDir.Text), lblSignatureDir.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     e.Cancel = true;
                     return;
                 }
@@ -414,7 +414,7 @@ namespace TorraRo
 
                 // Asked once, after both folders have been compared. Declining keeps the dialog
                 // open.
-                if (bRestartService && MessageBox.Show(this, Properties.Resources.sQuestionDirectoriesChanged, this.Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
+                if (bRestartService && MessageBox.Show(this, Resources.sQuestionDirectoriesChanged, this.Text, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK)
                 {
                     e.Cancel = true;
                     return;
@@ -424,7 +424,7 @@ namespace TorraRo
                 {
                     if (String.IsNullOrEmpty(ctrlGsisAddress.Text) || String.IsNullOrEmpty(ctrlGsisAesKey.Text))
                     {
-                        MessageBox.Show(Properties.Resources.sGsisAddressAndKeyRequired, ctrlGsisAutoSfile.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(Resources.sGsisAddressAndKeyRequired, ctrlGsisAutoSfile.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.Cancel = true;
                         return;
                     }
@@ -441,9 +441,9 @@ namespace TorraRo
                 Setup.EftSetup.Kind = Convert.ToInt16((ctrlEftDeviceType.SelectedItem as miComboItem).ID);
                 Setup.EftSetup.ConnectionType = (miEftPosConnectionTypeEnum)Convert.ToInt16((ctrlEftConType.SelectedItem as miComboItem).ID);
                 // NBG Ingenico is rejected on Serial whether or not a fiscal serial number is set.
-                if (Setup.EftSetup.Kind == miEftKindDefines.NBGINGENICO && Setup.EftSetup.ConnectionType == miEftPosConnectionTypeEnum.Serial)
+                if (Setup.EftSetup.Kind == miEftPosSetting.EftKind.IngenicoNBG && Setup.EftSetup.ConnectionType == miEftPosConnectionTypeEnum.Serial)
                 {
-                    MessageBox.Show(Properties.Resources.sNbgIngenicoOnlyEthernet, label16.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(Resources.sNbgIngenicoOnlyEthernet, label16.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     e.Cancel = true;
                     return;
                 }
@@ -454,7 +454,7 @@ namespace TorraRo
                     Setup.EftSetup.ComPort = Convert.ToInt16((ctrlEftSerialPort.SelectedItem as miComboItem).ID);
                     if (Setup.EftSetup.Kind > -1 && Setup.EftSetup.ComPort == 0)
                     {
-                        MessageBox.Show(Properties.Resources.sEftSerialPortNotDefined, tabEftSetup.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(Resources.sEftSerialPortNotDefined, tabEftSetup.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.Cancel = true;
                         return;
                     }
@@ -467,7 +467,7 @@ namespace TorraRo
                     // A port of 0 counts as undefined, just like an empty IP.
                     if (Setup.EftSetup.Kind > -1 && (String.IsNullOrEmpty(Setup.EftSetup.IPAddress) || Setup.EftSetup.Port == 0))
                     {
-                        MessageBox.Show(Properties.Resources.sEftIpNotDefined, tabEftSetup.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(Resources.sEftIpNotDefined, tabEftSetup.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         e.Cancel = true;
                         return;
                     }
@@ -578,7 +578,7 @@ namespace TorraRo
             if(ctrlEftDeviceType.SelectedItem == null)
                 return;
             short kind = Convert.ToInt16((ctrlEftDeviceType.SelectedItem as miComboItem).ID);
-            if (kind == miEftKindDefines.NBGINGENICO)
+            if (kind == miEftPosSetting.EftKind.IngenicoNBG)
             {
                 // NBG Ingenico supports only Ethernet, so the serial port is set back to the blank
                 // entry.

@@ -275,4 +275,12 @@ namespace TorraRo
             return new JsonSerializationException(message);
         }
     }
+
+    internal static class poStringUtils
+    {
+        public static string FormatWith(this string format, IFormatProvider provider, object arg0)
+        {
+            return string.Format(provider, format, arg0);
+        }
+    }
 }

@@ -330,9 +330,9 @@ namespace TorraRo.Efts
             switch (_Settings.ConnectionType)
             {
                 case miEftPosConnectionTypeEnum.Serial:
-                    // Serial ports are addressed by name, built from the Port setting and not from
-                    // ComPort. For example, Port 3 gives "COM3".
-                    StringBuilder str = new StringBuilder("COM" + _Settings.Port.ToString());
+                    // Serial ports are addressed by name, built from the ComPort setting. For
+                    // example, ComPort 3 gives "COM3".
+                    StringBuilder str = new StringBuilder("COM" + _Settings.ComPort.ToString());
                     // The enum and short values widen to the native int parameters. The parity
                     // value is always that of the unset field.
                     comInit10(ref str, _BaudRate, (short)_Parity, (short)_StopBits, _DataBits, false, ref directory);

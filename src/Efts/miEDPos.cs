@@ -391,7 +391,7 @@ namespace TorraRo.Efts
                 {
                     // The caller gets the resource text; the underlying exception message goes
                     // only to the log.
-                    sError = Properties.Resources.sEftUnableToCommunicate;
+                    sError = Resources.sEftUnableToCommunicate;
                     miEftHelpers.AppendErrorLog($"EDPS-ConnectError", ex.Message);
                     return false;
                 }
@@ -690,5 +690,34 @@ namespace TorraRo.Efts
 
         [JsonProperty("tc")]
         public string TcAc { get; set; }
+    }
+}
+
+namespace TorraRo.Efts
+{
+    public enum miEPPosTnxTypeEnum
+    {
+        Sale,
+        Refund,
+        Cancel
+    }
+
+    /// <summary>
+    /// Response codes of the terminal, sent by name in "rc".
+    /// </summary>
+    public enum miEDPosRCEnum
+    {
+        OK,
+        TXN_DECLINED,
+        TXN_ECRREFNO_INVALID,
+        TXN_CANCELLED,
+        TXN_TIMEOUT,
+        BUSY
+    }
+
+    public enum miEPPosLoySchEnum
+    {
+        NONE,
+        BONUS
     }
 }

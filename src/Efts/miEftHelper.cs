@@ -25,7 +25,7 @@ namespace TorraRo.Efts
                     eft = new miEDPos(eftSettings);
                     break;
                 default:
-                    throw new Exception(@"TorraRo Client " + Properties.Resources.sNoEftKindDefined);
+                    throw new Exception(@"TorraRo Client " + Resources.sNoEftKindDefined);
             }
 
             return eft;

@@ -40,14 +40,23 @@ namespace TorraRo.Efts
 		}
 
 		/// <summary>
-		/// For Ethernet this is the TCP port. miCardlink also uses it as the COM port number on
-		/// serial connections.
+		/// For Ethernet this is the TCP port; serial connections use ComPort and leave it 0.
 		/// </summary>
 		[XmlElement]
 		public short Port
 		{
 			get;
 			set;
+		}
+
+		/// <summary>
+		/// The Kind ids that the Setup combo saves.
+		/// </summary>
+		public static class EftKind
+		{
+			public const short CardLink = 0;
+			public const short IngenicoNBG = 1;
+			public const short EDPos = 2;
 		}
 
 		public miEftPosSetting()

@@ -22,6 +22,23 @@ namespace TorraRo.FiscalFiles
         #region private methods
 
         /// <summary>
+        /// Resolves the component by its ProgID. Where that cannot be done (no COM under Mono, or
+        /// the component is not registered), the type of that name in the AlgoDll_webUpdate
+        /// assembly beside the program is used; when that is missing too, the lookup throws.
+        /// </summary>
+        private static Type GetAlgoBoxType()
+        {
+            try
+            {
+                return Type.GetTypeFromProgID("AlgoDll_webUpdate.Box", true);
+            }
+            catch (Exception)
+            {
+                return Type.GetType("AlgoDll_webUpdate.Box, AlgoDll_webUpdate", true);
+            }
+        }
+
+        /// <summary>
         /// Appends one header line "[&lt;]v1/v2/.../vn[&gt;]" to the file before it is signed, on a
         /// new line and in ISO-8859-7. Field order is fixed: TIN, customer TIN, an empty field,
         /// date, type$tax$retention, series, number, five net amounts A-E, four VAT amounts A-D,
@@ -321,7 +338,7 @@ namespace TorraRo.FiscalFiles
                     // The ProgID is looked up once and cached in a static field shared by all
                     // instances. Passing true makes the lookup throw when the component is not
                     // registered, and that exception is turned into a message here.
-                    _AlgoBoxType = Type.GetTypeFromProgID("AlgoDll_webUpdate.Box", true);
+                    _AlgoBoxType = GetAlgoBoxType();
                 }
             }
             catch (Exception exc)
@@ -444,7 +461,7 @@ namespace TorraRo.FiscalFiles
                 return sPort;
             }
 
-            if (this._Settings.ConnectionType == eFiscalConnectionMethod.Serial)
+            if (this._Settings.ConnectionType == miFiscalConnectionTypeEnum.Serial)
             {
                 // Serial connections pass "com" plus the port number, e.g. "com3"; any other
                 // connection type passes the IP address.
@@ -497,7 +514,7 @@ namespace TorraRo.FiscalFiles
             {
                 if (_AlgoBoxType == null)
                 {
-                    _AlgoBoxType = Type.GetTypeFromProgID("AlgoDll_webUpdate.Box", true);
+                    _AlgoBoxType = GetAlgoBoxType();
                 }
             }
             catch (Exception exc)

@@ -11,6 +11,9 @@ namespace TorraRo.FiscalFiles
     /// </summary>
     class miFiscalHelper
     {
+        public const short FiscalKind_ALGOBOX = 1;
+        public const short FiscalKind_DIGINET = 2;
+
         /// <summary>
         /// Kind 1 and 2 pick the device wrapper; any other value throws, including the default of
         /// -1 set by the miFiscalSetting constructor.
