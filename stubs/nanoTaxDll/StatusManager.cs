@@ -1,4 +1,5 @@
-// SKELETON - to be filled in
+// Stand-in for the vendor's nanoTaxDll library (Diginet signature device), which cannot be had here:
+// the replies of the device's Z report, upload and info calls, as SignatureManager fills them.
 using System;
 using nanoTaxDll.SignatureManager;
 
