@@ -494,6 +494,7 @@ namespace TorraRo
 
         private void miExit_Click(object sender, EventArgs e)
         {
+            _AllowClose = true;
             Application.Exit();
         }
 
@@ -507,8 +508,8 @@ namespace TorraRo
                 {
                     _Setup = null;
                     StopService();
-                    StartServiceWithInitialize(true);
                     SetLanguage();
+                    StartServiceWithInitialize(true);
                 }
             }
         }

@@ -435,7 +435,7 @@ namespace TorraRo.Service
 
             if (!isSuccess)
             {
-                throw new Exception(Resources.sErrorZreport + " " + errorMessage);
+                throw new Exception(string.Format(Resources.sErrorZreport, errorMessage));
             }
         }
 
@@ -485,7 +485,9 @@ namespace TorraRo.Service
             PrinterSettings printerSettings = new PrinterSettings();
             if (!string.IsNullOrEmpty(printerName))
             {
-                printerSettings.PrinterName = printerName;
+                // Mono keeps the name, then throws NullReferenceException for a printer that CUPS
+                // does not list.
+                try { printerSettings.PrinterName = printerName; } catch (NullReferenceException) { }
             }
 
             // Use a using block to ensure resources are properly disposed of
