@@ -76,6 +76,9 @@ namespace TorraRo
             this._ConTypes.Add(new miComboItem("0", "Serial"));
             this._ConTypes.Add(new miComboItem("1", "Ethernet"));
             this.bsConTypes.DataSource = this._ConTypes;
+            // The EFT combos get binding sources of their own: sharing bsConTypes and
+            // bsSerialPorts with the fiscal combos would make each follow the other's position.
+            this.ctrlEftConType.DataSource = new BindingSource(this._ConTypes, null);
             
             // Index i holds COM port i, for example index 3 is "Com3" with ID "3". Index 0 with ID
             // "0" means none.
@@ -86,6 +89,7 @@ namespace TorraRo
                 this._SerialPorts.Add(new miComboItem(iCom.ToString(), "Com" + iCom.ToString()));
             }
             this.bsSerialPorts.DataSource = this._SerialPorts;
+            this.ctrlEftSerialPort.DataSource = new BindingSource(this._SerialPorts, null);
 
             this._PrintingChannels = new List<miPrintingChannel>();
             foreach(miPrintingChannel pch in Setup.PrintingChannels)
