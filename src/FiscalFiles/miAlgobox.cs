@@ -335,9 +335,10 @@ namespace TorraRo.FiscalFiles
             {
                 if (_AlgoBoxType == null)
                 {
-                    // The ProgID is looked up once and cached in a static field shared by all
-                    // instances. Passing true makes the lookup throw when the component is not
-                    // registered, and that exception is turned into a message here.
+                    // The component's type is looked up once and cached in a static field shared
+                    // by all instances. The lookup throws when neither the registered component
+                    // nor its assembly beside the program is found, and that exception is turned
+                    // into a message here.
                     _AlgoBoxType = GetAlgoBoxType();
                 }
             }
