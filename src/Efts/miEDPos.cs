@@ -709,15 +709,11 @@ namespace TorraRo.Efts
     {
         OK,
         TXN_DECLINED,
-        TXN_ECRREFNO_INVALID,
-        TXN_CANCELLED,
-        TXN_TIMEOUT,
-        BUSY
+        TXN_ECRREFNO_INVALID
     }
 
     public enum miEPPosLoySchEnum
     {
-        NONE,
-        BONUS
+        NONE
     }
 }
