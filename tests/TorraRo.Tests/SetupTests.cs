@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using TorraRo.Efts;
 using TorraRo.FiscalFiles;
@@ -33,6 +34,47 @@ namespace TorraRo.Tests
             Assert.Equal("127.0.0.1", saved.EftSetup.IPAddress);
             Assert.Equal(9801, saved.EftSetup.Port);
             Assert.Equal(0, saved.EftSetup.ComPort);
+        }
+
+        [Theory]
+        [InlineData("", "127.0.0.1", null)]
+        [InlineData("http://localhost:9999/", null, "tabEftSetup")]
+        public void SetupOKWithAnIncompleteSettingStaysOpenAndSavesNothing(string serviceUrl, string eftIpAddress, string messageCaptionOf)
+        {
+            miTorraRoSetup setup = new miTorraRoSetup { ServiceUrl = "http://localhost:9999/", LanguageCode = "en-US" };
+            setup.EftSetup = new miEftPosSetting { Kind = miEftPosSetting.EftKind.EDPos, ConnectionType = miEftPosConnectionTypeEnum.Ethernet, IPAddress = eftIpAddress, Port = 9801 };
+            TestFiles.SaveSetup(setup);
+            string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(TestFiles.BaseDir, "TorraRo.cfg"));
+
+            using (SetupF form = new SetupF())
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                form.Setup = miServiceHelper.GetSetup();
+                form.Show();
+                string expectedCaption = messageCaptionOf == null ? null : form.Controls.Find(messageCaptionOf, true)[0].Text;
+                string messageCaption = null;
+                // The check's message box is modal: the timer closes it.
+                timer.Tick += (s, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
+                    if (box != null)
+                    {
+                        messageCaption = box.Text;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                form.Controls.Find("ctrlServiceUrl", true)[0].Text = serviceUrl;
+                form.DialogResult = DialogResult.OK;
+                form.Close();
+                timer.Stop();
+
+                Assert.True(form.Visible);
+                Assert.Equal(expectedCaption, messageCaption);
+                form.DialogResult = DialogResult.Cancel;
+                form.Close();
+            }
+            Assert.Equal(saved, System.IO.File.ReadAllText(System.IO.Path.Combine(TestFiles.BaseDir, "TorraRo.cfg")));
         }
     }
 }
