@@ -12,7 +12,7 @@ namespace TorraRo.Tests
 {
     public class ServiceTests
     {
-        private static int FreePort()
+        internal static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

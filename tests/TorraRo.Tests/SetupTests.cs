@@ -1,5 +1,10 @@
+using System;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using TorraRo.Efts;
 using TorraRo.FiscalFiles;
 using Xunit;
@@ -75,6 +80,50 @@ namespace TorraRo.Tests
                 form.Close();
             }
             Assert.Equal(saved, System.IO.File.ReadAllText(System.IO.Path.Combine(TestFiles.BaseDir, "TorraRo.cfg")));
+        }
+
+        [Fact]
+        public void SetupOKInTheOtherLanguageSwitchesTheMenu()
+        {
+            int port = ServiceTests.FreePort();
+            TestFiles.SaveSetup(new miTorraRoSetup { ServiceUrl = "http://localhost:" + port + "/", LanguageCode = "el-GR" });
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                using (MainF main = new MainF())
+                using (Timer timer = new Timer { Interval = 100 })
+                {
+                    BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                    ToolStripMenuItem miSetup = (ToolStripMenuItem)typeof(MainF).GetField("miSetup", flags).GetValue(main);
+                    typeof(MainF).GetMethod("SetLanguage", flags).Invoke(main, null);
+                    string greek = miSetup.Text;
+
+                    // Setup is modal: the timer chooses English in it and presses OK.
+                    timer.Tick += (s, e) =>
+                    {
+                        SetupF setupF = Application.OpenForms.OfType<SetupF>().FirstOrDefault();
+                        if (setupF != null)
+                        {
+                            timer.Stop();
+                            ((ComboBox)setupF.Controls.Find("ctrlLanguage", true)[0]).SelectedIndex = 0;
+                            ((Button)setupF.Controls.Find("button1", true)[0]).PerformClick();
+                        }
+                    };
+                    timer.Start();
+                    typeof(MainF).GetMethod("miSetup_Click", flags).Invoke(main, new object[] { null, EventArgs.Empty });
+                    typeof(MainF).GetMethod("StopService", flags).Invoke(main, null);
+
+                    Assert.Equal("en-US", miServiceHelper.GetSetup().LanguageCode);
+                    Assert.NotEqual(greek, miSetup.Text);
+                    Assert.Equal(new System.ComponentModel.ComponentResourceManager(typeof(MainF)).GetString("miSetup.Text", new CultureInfo("en-US")), miSetup.Text);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
         }
     }
 }
