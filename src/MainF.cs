@@ -344,6 +344,12 @@ namespace TorraRo
                         cd.ErrorHandlers.Add(errorHandler);
                     }
                 }
+                // Mono reads no behavior attributes from the service class, and there are no channel
+                // dispatchers before Open(): the attribute adds the handler while the host opens.
+                if (_ServiceHost.Description.Behaviors.Find<miErrorHandlerAttribute>() == null)
+                {
+                    _ServiceHost.Description.Behaviors.Add(new miErrorHandlerAttribute(typeof(miTorraRoServiceErrorHandler)));
+                }
                 _ServiceHost.Open();
                 StartTmpWorker();
             }

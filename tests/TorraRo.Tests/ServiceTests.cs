@@ -1,10 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using TorraRo.Service;
 using Xunit;
 
@@ -60,37 +62,55 @@ namespace TorraRo.Tests
             }
         }
 
-        private static string[] HandleError(short logLevel, Exception error)
+        /// <summary>
+        /// Starts the program with the given log level, sends PRINTFILE with file data that is not
+        /// base64, so the error leaves ExecuteCommand, checks that the program still answers, and
+        /// returns the service's log.
+        /// </summary>
+        private static string[] LogOfFailedCall(short logLevel)
         {
-            TestFiles.SaveSetup(new miTorraRoSetup { LogLevel = logLevel });
+            int port = FreePort();
+            TestFiles.SaveSetup(new miTorraRoSetup { ServiceUrl = "http://localhost:" + port + "/", LanguageCode = "en-US", LogLevel = logLevel });
             File.Delete(miLoggingHelper.LogFile);
-            new miTorraRoServiceErrorHandler().HandleError(error);
+            using (Process program = Process.Start(new ProcessStartInfo("mono", "TorraRo.exe") { WorkingDirectory = TestFiles.BaseDir, UseShellExecute = false }))
+            {
+                try
+                {
+                    string hello = null;
+                    for (int i = 0; hello == null && i < 100; i++)
+                    {
+                        try { hello = Post(port, "HELLO", "{\"args\":\"[]\"}"); }
+                        catch (WebException) { Thread.Sleep(200); }
+                    }
+                    Assert.NotNull(hello);
+                    // Mono's WCF cannot write the fault back, so the answer is empty.
+                    Post(port, "PRINTFILE", "{\"args\":\"[\\\"@@notbase64\\\",\\\"a.pdf\\\",\\\"1\\\",\\\"1\\\"]\"}");
+                    Assert.Contains("\"OK\":true", Post(port, "HELLO", "{\"args\":\"[]\"}"));
+                }
+                finally
+                {
+                    if (!program.HasExited)
+                    {
+                        program.Kill();
+                        program.WaitForExit();
+                    }
+                }
+            }
             return File.Exists(miLoggingHelper.LogFile) ? File.ReadAllLines(miLoggingHelper.LogFile) : new string[0];
         }
 
         [Fact]
-        public void ErrorHandlerLogsByTheSavedLogLevel()
+        public void ProgramLogsServiceErrorsByTheSavedLogLevel()
         {
-            Exception error;
-            try
-            {
-                throw new InvalidOperationException("outer", new IOException("inner"));
-            }
-            catch (Exception ex)
-            {
-                error = ex;
-            }
+            Assert.Empty(LogOfFailedCall(0));
 
-            Assert.Empty(HandleError(0, error));
+            // Each entry starts with its date and the caller in brackets; level 1 holds the messages only.
+            string[] messages = LogOfFailedCall(1);
+            Assert.Contains(messages, l => l.Contains(" ["));
+            Assert.DoesNotContain(messages, l => l.TrimStart().StartsWith("at "));
 
-            string[] messages = HandleError(1, error);
-            Assert.Equal(2, messages.Length);
-            Assert.EndsWith(" inner", messages[0]);
-            Assert.EndsWith(" outer", messages[1]);
-
-            string[] detailed = HandleError(2, error);
-            Assert.Equal(3, detailed.Length);
-            Assert.Contains("ErrorHandlerLogsByTheSavedLogLevel", detailed[2]);
+            string[] detailed = LogOfFailedCall(2);
+            Assert.Contains(detailed, l => l.TrimStart().StartsWith("at "));
         }
 
         [Fact]
