@@ -153,18 +153,24 @@ namespace TorraRo.Tests
             }
         }
 
-        [Fact]
-        public void SetupDialogShowsEveryFieldWithoutOverlap()
+        [Theory]
+        [InlineData("en-US", "Setup")]
+        [InlineData("el-GR", "Ρυθμίσεις")]
+        public void SetupDialogShowsEveryFieldWithoutOverlap(string language, string title)
         {
             List<string> faults = new List<string>();
-            using (SetupF form = new SetupF())
+            InCulture(new CultureInfo(language), () =>
             {
-                form.Setup = new miTorraRoSetup();
-                form.Show();
-                Assert.Equal("Setup", form.Text);
-                CheckLayout(form, faults);
-                form.Close();
-            }
+                using (SetupF form = new SetupF())
+                {
+                    form.Setup = new miTorraRoSetup();
+                    form.Show();
+                    Assert.Equal(title, form.Text);
+                    CheckLayout(form, faults);
+                    form.Close();
+                }
+                return faults;
+            });
             Assert.Empty(faults);
         }
     }
