@@ -541,11 +541,11 @@ namespace TorraRo
                     this._PrintingChannels.Remove(r);
                 }
                 int k = 0;
-                // IDs are rewritten to run 1..n in list order. For example, deleting channel 2 of
-                // 1, 2, 3 leaves 1, 2.
+                // IDs are rewritten to run 1..n in ID order, each channel keeping its printer. For
+                // example, deleting channel 2 of 1, 2, 3 leaves 1, 2.
                 foreach (var r in this._PrintingChannels.OrderBy(p => p.ID))
                 {
-                    this._PrintingChannels[k].ID = Convert.ToInt16(k + 1);
+                    r.ID = Convert.ToInt16(k + 1);
                     k++;
                 }
                 this.bsPrintingChannels.ResetBindings(false);

@@ -247,9 +247,10 @@ namespace TorraRo.Tests
         [Fact]
         public void SetupPrinters_AddAndDelete_OKSavesTheRenumberedChannels()
         {
+            // Saved out of ID order, as when channel 3 was added before channel 1.
             miTorraRoSetup setup = new miTorraRoSetup();
+            setup.PrintingChannels.Add(new miPrintingChannel { ID = 3, PrinterName = "P3" });
             setup.PrintingChannels.Add(new miPrintingChannel { ID = 1, PrinterName = "P1" });
-            setup.PrintingChannels.Add(new miPrintingChannel { ID = 2, PrinterName = "P2" });
             TestFiles.SaveSetup(setup);
 
             using (SetupF form = new SetupF())
@@ -257,7 +258,7 @@ namespace TorraRo.Tests
                 form.Setup = setup;
                 form.Show();
                 short preselected = 0;
-                // The picker is modal; the timer runs inside its loop and picks P3 as if installed.
+                // The picker is modal; the timer runs inside its loop and picks P2 as if installed.
                 Timer timer = new Timer { Interval = 50 };
                 timer.Tick += (s, e) =>
                 {
@@ -269,25 +270,26 @@ namespace TorraRo.Tests
                     timer.Stop();
                     preselected = picker.ChannelNo;
                     ComboBox printers = (ComboBox)picker.Controls.Find("ctrlPrinter", true)[0];
-                    printers.Items.Add("P3");
-                    printers.SelectedItem = "P3";
+                    printers.Items.Add("P2");
+                    printers.SelectedItem = "P2";
                     ((Button)picker.Controls.Find("btnOK", true)[0]).PerformClick();
                 };
                 timer.Start();
                 ((Button)form.Controls.Find("btnAdd", true)[0]).PerformClick();
                 timer.Dispose();
-                Assert.Equal(3, preselected);
+                Assert.Equal(2, preselected);
 
                 DataGridView grid = (DataGridView)form.Controls.Find("gridPrinters", true)[0];
                 grid.ClearSelection();
-                grid.Rows[0].Selected = true;
+                grid.Rows.Cast<DataGridViewRow>().Single(r => Convert.ToInt16(r.Cells[0].Value) == 1).Selected = true;
                 ((Button)form.Controls.Find("btnDelete", true)[0]).PerformClick();
                 ((Button)form.Controls.Find("button1", true)[0]).PerformClick();
                 form.Close();
             }
 
             var saved = miServiceHelper.GetSetup().PrintingChannels.Select(p => p.ID + "=" + p.PrinterName);
-            Assert.Equal(new[] { "1=P2", "2=P3" }, saved);
+            // Each channel keeps its printer: 2 and 3 become 1 and 2.
+            Assert.Equal(new[] { "2=P3", "1=P2" }, saved);
         }
     }
 }
