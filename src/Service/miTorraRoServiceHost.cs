@@ -471,10 +471,10 @@ namespace TorraRo.Service
             {
                 filename += ".pdf";
             }
-            PrintPdfData(filedata, filename, printerName);
+            PrintPdfData(filedata, filename, printerName, copiesNo);
         }
 
-        public bool PrintPdfData(byte[] pdfData, string filename, string printerName)
+        public bool PrintPdfData(byte[] pdfData, string filename, string printerName, short copies)
         {
             if (string.IsNullOrEmpty(filename))
             {
@@ -489,6 +489,7 @@ namespace TorraRo.Service
                 // does not list.
                 try { printerSettings.PrinterName = printerName; } catch (NullReferenceException) { }
             }
+            printerSettings.Copies = copies;
 
             // Use a using block to ensure resources are properly disposed of
             using (PdfDocumentProcessor documentProcessor = new PdfDocumentProcessor())

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's DevExpress.Pdf library, which cannot be had here: only the members
 // that miTorraRoServiceHost.PrintPdfData and MainF call. LoadDocument keeps the bytes and refuses
-// what is not a PDF; Print hands the document as it was given to the printer stand-in.
+// what is not a PDF; Print hands the document as it was given to the printer stand-in, one print
+// job for each of the printer settings' copies.
 using System;
 using System.Drawing.Printing;
 using System.IO;
@@ -61,7 +62,10 @@ namespace DevExpress.Pdf
             {
                 fileName = "document.pdf";
             }
-            PrinterStandIn.PrintedFiles.Write(settings.Settings.PrinterName, fileName, _Data);
+            for (int i = 0; i < Math.Max((short)1, settings.Settings.Copies); i++)
+            {
+                PrinterStandIn.PrintedFiles.Write(settings.Settings.PrinterName, fileName, _Data);
+            }
         }
 
         public void Dispose()

@@ -81,24 +81,28 @@ namespace TorraRo.Tests
             return new miTorraRoServiceHost().ExecuteCommand("PRINTDOC", JsonConvert.SerializeObject(args));
         }
 
-        private static miTorraRoServiceResponse PrintFile(byte[] data, string channel)
+        private static miTorraRoServiceResponse PrintFile(byte[] data, string channel, string copies = "1")
         {
-            string[] args = { Convert.ToBase64String(data), "invoice", channel, "1" };
+            string[] args = { Convert.ToBase64String(data), "invoice", channel, copies };
             return new miTorraRoServiceHost().ExecuteCommand("PRINTFILE", JsonConvert.SerializeObject(args));
         }
 
         [Fact]
-        public void PrintFile_PrintsThePdfToTheChannelsPrinter()
+        public void PrintFile_PrintsEachCopyOfThePdfToTheChannelsPrinter()
         {
             string printer = NewPrinter();
             SaveChannel(3, printer);
 
-            miTorraRoServiceResponse resp = PrintFile(Pdf, "3");
+            miTorraRoServiceResponse resp = PrintFile(Pdf, "3", "2");
 
             Assert.True(resp.OK, resp.Error);
-            string file = Assert.Single(Printed(printer));
-            Assert.EndsWith("invoice.pdf", file);
-            Assert.Equal(Pdf, File.ReadAllBytes(file));
+            string[] files = Printed(printer);
+            Assert.Equal(2, files.Length);
+            foreach (string file in files)
+            {
+                Assert.EndsWith("invoice.pdf", file);
+                Assert.Equal(Pdf, File.ReadAllBytes(file));
+            }
         }
 
         [Fact]
