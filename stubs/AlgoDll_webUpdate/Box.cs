@@ -15,6 +15,8 @@
 //   <doc as 0000>_a.txt (the document), _b.txt (the signature line) and _c.txt (the record); a
 //   period is closed by its z.txt. The Z report also puts an S file <serial>_<Z>_s.txt in
 //   <storage>/toSend; an upload moves it to <storage>/sent and logs it in sent/uploads.log.
+//   It writes no S-file database toSend/sFilesDb.mdb, which the program's Upload info reads
+//   through OLE DB (Jet); Mono has no Jet either, so under Linux that dialog stays empty.
 // - Signature: SHA-1 (hex, upper case) of the document's bytes followed by the serial, the Z
 //   number and the document number. The signature line is
 //   "<signature> <doc> <Z> <yyyyMMddHHmm> <serial>".
