@@ -64,7 +64,7 @@ namespace TorraRo.Tests
 
         /// <summary>
         /// Starts the program with the given log level, sends PRINTFILE with file data that is not
-        /// base64, so the error leaves ExecuteCommand, checks that the program still answers, and
+        /// base64, so the error leaves ExecuteCommand, checks the 500 answer and that the program still answers, and
         /// returns the service's log.
         /// </summary>
         private static string[] LogOfFailedCall(short logLevel)
@@ -83,8 +83,8 @@ namespace TorraRo.Tests
                         catch (WebException) { Thread.Sleep(200); }
                     }
                     Assert.NotNull(hello);
-                    // Mono's WCF cannot write the fault back, so the answer is empty.
-                    Post(port, "PRINTFILE", "{\"args\":\"[\\\"@@notbase64\\\",\\\"a.pdf\\\",\\\"1\\\",\\\"1\\\"]\"}");
+                    WebException failed = Assert.Throws<WebException>(() => Post(port, "PRINTFILE", "{\"args\":\"[\\\"@@notbase64\\\",\\\"a.pdf\\\",\\\"1\\\",\\\"1\\\"]\"}"));
+                    Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)failed.Response).StatusCode);
                     Assert.Contains("\"OK\":true", Post(port, "HELLO", "{\"args\":\"[]\"}"));
                 }
                 finally
@@ -106,6 +106,8 @@ namespace TorraRo.Tests
 
             // Each entry starts with its date and the caller in brackets; level 1 holds the messages only.
             string[] messages = LogOfFailedCall(1);
+            string callError = Assert.Throws<FormatException>(() => Convert.FromBase64String("@@notbase64")).Message;
+            Assert.Contains(messages, l => l.Contains(callError));
             Assert.Contains(messages, l => l.Contains(" ["));
             Assert.DoesNotContain(messages, l => l.TrimStart().StartsWith("at "));
 
@@ -126,7 +128,6 @@ namespace TorraRo.Tests
             handler.ProvideFault(new Exception("outer", new WebException("no route", WebExceptionStatus.ConnectFailure)), MessageVersion.Soap11, ref fault);
             Assert.True(fault.IsFault);
 
-            // Mono's WCF cannot write these faults' bodies back, so only their kind is checked.
             fault = null;
             handler.ProvideFault(new InvalidOperationException("hidden"), MessageVersion.Soap11, ref fault);
             Assert.True(fault.IsFault);
