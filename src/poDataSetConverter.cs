@@ -176,7 +176,9 @@ namespace TorraRo
                     }
 
                     DataRelation relation = new DataRelation(relationName, parentColumns.ToArray(), childColumns.ToArray());
-                    ds.Relations.Add(relation);
+                    // A typed DataSet already defines its relations.
+                    if (!ds.Relations.Contains(relationName))
+                        ds.Relations.Add(relation);
 
                     poJsonReaderExtensions.ReadAndAssert(reader);
                 }

@@ -9,6 +9,16 @@ namespace TorraRo
 {
     public class poDataTableConverter : DataTableConverter
     {
+        /// <summary>
+        /// The column types read back, besides nested tables: the values a DataColumn stores. A
+        /// column of any other type named in the JSON is refused, not created.
+        /// </summary>
+        private static readonly Type[] ColumnDataTypes =
+        {
+            typeof(bool), typeof(byte), typeof(sbyte), typeof(char), typeof(short), typeof(ushort), typeof(int), typeof(uint),
+            typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal), typeof(DateTime), typeof(DateTimeOffset),
+            typeof(TimeSpan), typeof(Guid), typeof(string), typeof(byte[]), typeof(object)
+        };
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
@@ -149,10 +159,13 @@ namespace TorraRo
                 }
                 else
                 {
-                    column.DataType = Type.GetType(typename);
+                    column.DataType = Array.Find(ColumnDataTypes, t => t.FullName == typename) ??
+                        throw poJsonSerializationExceptionHelper.Create(reader, poStringUtils.FormatWith("Unsupported DataColumn type {0}.", CultureInfo.InvariantCulture, typename));
                 }
 
-                dt.Columns.Add(column);
+                // A typed DataSet's table already has its columns.
+                if (!dt.Columns.Contains(propertyName))
+                    dt.Columns.Add(column);
 
                 poJsonReaderExtensions.ReadAndAssert(reader);
             }
@@ -169,7 +182,7 @@ namespace TorraRo
                 DataColumn column = dt.Columns[propertyName];
                 poJsonReaderExtensions.ReadAndAssert(reader);
 
-                if (column.DataType == typeof(DataTable))
+                if (column.DataType == typeof(DataTable) && reader.TokenType != JsonToken.Null)
                 {
                     DataTable childTable = new DataTable();
                     dr[propertyName] = ReadDataTable(reader, childTable, serializer);

@@ -225,6 +225,48 @@ namespace TorraRo.Tests
         }
 
         [Fact]
+        public void PrintDoc_ReadsANullNestedTable()
+        {
+            string printer = NewPrinter();
+            SaveChannel(2, printer);
+            DataSet ds = Receipt(null);
+            ds.Tables["Company"].Columns.Add("Notes", typeof(DataTable));
+
+            miTorraRoServiceResponse resp = PrintDoc(ds, "2", "0", new[] { "ORIGINAL" });
+
+            Assert.True(resp.OK, resp.Error);
+            Assert.Single(Printed(printer));
+        }
+
+        /// <summary>
+        /// A typed DataSet: its constructor already makes the tables, their columns and the relation.
+        /// </summary>
+        public class TypedReceipt : DataSet
+        {
+            public TypedReceipt()
+            {
+                DataTable company = Tables.Add("Company");
+                company.Columns.Add("Id", typeof(int));
+                DataTable lines = Tables.Add("Lines");
+                lines.Columns.Add("CompanyId", typeof(int));
+                lines.Columns.Add("Item", typeof(string));
+                Relations.Add("CompanyLines", company.Columns["Id"], lines.Columns["CompanyId"]);
+            }
+        }
+
+        [Fact]
+        public void DataSetConverter_ReadsIntoATypedDataSet()
+        {
+            TypedReceipt sent = new TypedReceipt();
+            sent.Tables["Company"].Rows.Add(1);
+            sent.Tables["Lines"].Rows.Add(1, "Καφές");
+
+            TypedReceipt read = JsonConvert.DeserializeObject<TypedReceipt>(JsonConvert.SerializeObject(sent, new poDataSetConverter()), new poDataTableConverter(), new poDataSetConverter());
+
+            Assert.Equal("Καφές", read.Tables["Company"].Rows[0].GetChildRows("CompanyLines").Single()["Item"]);
+        }
+
+        [Fact]
         public void GetTextToSign_RendersTheBandsAfterTheFiscalTextInIso88597()
         {
             TestFiles.PrepareTemp();
