@@ -309,12 +309,7 @@ namespace TorraRo.Efts
 		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
 		public static extern bool fullVoid10(ref StringBuilder sessionId, ref StringBuilder msgType, ref StringBuilder msgCode, ref StringBuilder uniqueTxnId, ref StringBuilder amount, ref StringBuilder refNum, ref StringBuilder pan, ref StringBuilder expirationDate, ref StringBuilder cvv2cvc2, ref StringBuilder token, ref StringBuilder orgCategory, ref StringBuilder tlvData, ref StringBuilder sessionIdResp, ref StringBuilder msgTypeResp, ref StringBuilder msgCodeResp, ref StringBuilder respCodeResp, ref StringBuilder respMessageResp, ref StringBuilder cardTypeResp, ref StringBuilder accNumResp, ref StringBuilder refNumResp, ref StringBuilder authCodeResp, ref StringBuilder batchNumResp, ref StringBuilder eftTidResp, ref StringBuilder tokenResp, ref StringBuilder tlvDataResp);
 
-		/// <summary>
-		/// This import names the library without the 3rdParty folder, unlike the others, so it
-		/// resolves through the normal DLL search path rather than the subfolder path used by the
-		/// other entry points.
-		/// </summary>
-		[DllImport("EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
 		public static extern bool refund10(ref StringBuilder sessionId, ref StringBuilder msgType, ref StringBuilder msgCode, ref StringBuilder uniqueTxnId, ref StringBuilder amount, int amountLen, ref StringBuilder msgOpt, ref StringBuilder roomNumber, ref StringBuilder checkoutDate, ref StringBuilder agreementNum, ref StringBuilder agreementDate, ref StringBuilder organizationCode, ref StringBuilder tlvData, int tlvDataLen, ref StringBuilder go4moreProducts, ref StringBuilder sessionIdResp, ref StringBuilder msgTypeResp, ref StringBuilder msgCodeResp, ref StringBuilder respCodeResp, ref StringBuilder respMessageResp, ref StringBuilder cardTypeResp, ref StringBuilder accNumResp, ref StringBuilder refNumResp, ref StringBuilder authCodeResp, ref StringBuilder batchNumResp, ref StringBuilder amountResp, ref StringBuilder msgOptResp, ref StringBuilder foreignAmountResp, ref StringBuilder foreignCurrencyCodeResp, ref StringBuilder exchangeRateInclMarkupResp, ref StringBuilder eftTidResp, ref StringBuilder tlvDataResp, ref StringBuilder go4moreProductsResp);
 
         /// <summary>

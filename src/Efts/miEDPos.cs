@@ -115,6 +115,7 @@ namespace TorraRo.Efts
             catch (IOException posE)
             {
                 miEftHelpers.AppendErrorLog("EDPS-CancelIOException", posE.Message);
+                res.Error = posE.Message;
             }
             catch (Exception ex)
             {
@@ -234,6 +235,7 @@ namespace TorraRo.Efts
             catch (IOException posE)
             {
                 miEftHelpers.AppendErrorLog($"EDPS-InitTransaction{txnType}IOException", posE.Message);
+                res.Error = posE.Message;
             }
             catch(Exception ex)
             {
@@ -261,10 +263,10 @@ namespace TorraRo.Efts
         }
 
         /// <summary>
-        /// Sends one JSON message, then reads chunks of up to 1024 bytes. Each chunk is parsed on
-        /// its own as a complete JSON document. Reading stops at the first non-empty chunk the
-        /// in-progress check rejects. With no check supplied, the first non-empty chunk is
-        /// returned.
+        /// Sends one JSON message, then reads the terminal's messages one JSON document at a time,
+        /// however the writes split or join them. Reading stops at the first message the
+        /// in-progress check rejects. With no check supplied, the first message is returned. The
+        /// terminal closing the connection before that is an IOException.
         /// </summary>
         private TResponse GetPosResponse<TRequest, TResponse>(int timeOut, TRequest request, Func<TResponse, bool> inProgressCheckFunc = null) where TRequest : miEDPosRequest
         {
@@ -284,15 +286,17 @@ namespace TorraRo.Efts
                 byte[] byteStreamOut = Encoding.UTF8.GetBytes(xm);
                 stream.Write(byteStreamOut, 0, byteStreamOut.Length);
 
-                string responseReceived = string.Empty;
+                JsonTextReader responseReader = new JsonTextReader(new StreamReader(stream, Encoding.UTF8)) { SupportMultipleContent = true };
+                JsonSerializer responseSerializer = JsonSerializer.Create(GetJsonSerializerSettings());
                 do
                 {
-                    byte[] buffer = new byte[1024];
-                    var bytes = stream.Read(buffer, 0, buffer.Length);
-                    responseReceived = Encoding.UTF8.GetString(buffer, 0, bytes);
-                    res = JsonConvert.DeserializeObject<TResponse>(responseReceived, GetJsonSerializerSettings());
+                    if (!responseReader.Read())
+                    {
+                        throw new IOException("No Response");
+                    }
+                    res = responseSerializer.Deserialize<TResponse>(responseReader);
 
-                } while (string.IsNullOrEmpty(responseReceived) || inProgressCheckFunc(res));
+                } while (inProgressCheckFunc(res));
                 stream.Close();
 
                 return res;
@@ -381,11 +385,9 @@ namespace TorraRo.Efts
                 {
                     //If eft pos send disposed resource when trying to reconnect dispose all and re init
                     _client = new TcpClient();
-                    // A failure in this second connect is not caught by the handler below, so it
-                    // propagates to the caller.
-                    _client.ReceiveTimeout = 180000;
-                    _client.Connect(_settings.IPAddress, (int)_settings.Port);
-
+                    // The new client connects through this same method, so a failure gives false
+                    // with the message, as for the first client.
+                    return Open(out sError);
                 }
                 catch (Exception ex)
                 {
@@ -407,13 +409,14 @@ namespace TorraRo.Efts
     }
 
     /// <summary>
-    /// Writes true as "T" and false as "F", the printer-state values the terminal expects.
+    /// Writes true as "T" and false as "F", the printer-state values the terminal expects, and
+    /// reads them back.
     /// </summary>
     public class BooleanConverter : JsonConverter<bool>
     {
         public override bool ReadJson(JsonReader reader, Type objectType, bool existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
-            return reader.Read();
+            return (string)reader.Value == "T";
         }
 
         public override void WriteJson(JsonWriter writer, bool value, JsonSerializer serializer)

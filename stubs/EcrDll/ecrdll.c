@@ -5,8 +5,8 @@
    widths (the text each buffer holds: miCardlink pre-fills them with spaces): respCode "00" and
    values computed from the request for an amount above zero, "05" DECLINED otherwise, and
    nothing at all without a connection. Mono passes each `ref StringBuilder` as char**.
-   The build compiles it with gcc into 3rdParty/libEcrDll.so; the dllmap entries of
-   TorraRo.exe.config (src/App.config) map both import names to it. */
+   The build compiles it with gcc into 3rdParty/libEcrDll.so; the dllmap entry of
+   TorraRo.exe.config (src/App.config) maps the import name to it. */
 #include <stdio.h>
 #include <string.h>
 #include <time.h>

@@ -3,6 +3,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TorraRo.Efts;
 using TorraRo.Service;
@@ -186,6 +188,55 @@ namespace TorraRo.Tests
             string sError;
             Assert.False(miEftHelper.CreateEft(setting).TestDevice(out sError));
             Assert.Equal(Resources.sEftUnableToCommunicate, sError);
+        }
+
+        [Fact]
+        public void EdpsOperationAfterAnEarlierOneWithoutATerminalCannotCommunicate()
+        {
+            miEftPosSetting setting = Setting(EDPos);
+            ImiEftMethods edps = miEftHelper.CreateEft(setting);
+            Assert.True(edps.Sale(new miEFTSaleRequest { Amount = 1m, TimeOut = 5000 }).Success);
+            TcpListener closed = FreeListener();
+            closed.Stop();
+            setting.Port = PortOf(closed);
+
+            Assert.Equal(Resources.sEftUnableToCommunicate, edps.Sale(new miEFTSaleRequest { Amount = 1m, TimeOut = 5000 }).Error);
+        }
+
+        /// <summary>
+        /// A terminal of our own that reads the request, writes the given pieces 300 ms apart and
+        /// closes the connection.
+        /// </summary>
+        [Theory]
+        [InlineData(null, "{\"eid\":\"T1\"}", "{\"eid\":\"T1\",\"txn\":{\"rc\":\"O", "K\",\"authId\":\"123456\"}}")]
+        [InlineData("No Response", "{\"eid\":\"T1\"}")]
+        public void EdpsAnswerIsReadAcrossWritesUntilTheTerminalCloses(string expectedError, params string[] pieces)
+        {
+            TcpListener listener = FreeListener();
+            try
+            {
+                EftTerminal.Program.Serve(listener, client =>
+                {
+                    NetworkStream stream = client.GetStream();
+                    stream.Read(new byte[4096], 0, 4096);
+                    foreach (string piece in pieces)
+                    {
+                        byte[] bytes = Encoding.UTF8.GetBytes(piece);
+                        stream.Write(bytes, 0, bytes.Length);
+                        Thread.Sleep(300);
+                    }
+                });
+                miEftPosSetting setting = new miEftPosSetting { Kind = EDPos, IPAddress = "127.0.0.1", Port = PortOf(listener) };
+                Task<miEFTResult> sale = Task.Run(() => miEftHelper.CreateEft(setting).Sale(new miEFTSaleRequest { Amount = 3m, TimeOut = 5000 }));
+
+                Assert.True(sale.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(expectedError, sale.Result.Error);
+                Assert.Equal(expectedError == null, sale.Result.Success);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         [Fact]
