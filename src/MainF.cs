@@ -460,8 +460,11 @@ namespace TorraRo
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        // Waits as after a failed upload, instead of retrying at once.
+                        miFiscalHelper.AppendErrorLog("UploadTmpFiles", ex.Message);
+                        nSeconds = fuFile.Period != null ? (Int32)fuFile.Period * 60 : 300;
                     }
                     finally
                     {

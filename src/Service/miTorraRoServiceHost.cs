@@ -105,7 +105,7 @@ namespace TorraRo.Service
                 for (int i = 0; i < numOfCopies; i++)
                 {
                     string cpy = string.Empty;
-                    if (arrCopyDescr.Length > i)
+                    if (arrCopyDescr != null && arrCopyDescr.Length > i)
                     {
                         cpy = arrCopyDescr[i];
                     }
@@ -211,6 +211,11 @@ namespace TorraRo.Service
             }
             else if (commandName.ToUpper() == "PAIRINGREQUEST")
             {
+                if (objParams == null || objParams.Length < 2)
+                {
+                    resp.Error = "Invalid arguments in PAIRINGREQUEST";
+                    return resp;
+                }
                 int msgKind = Convert.ToInt32(objParams[0]);
                 string AMC = Convert.ToString(objParams[1]);
                 try
@@ -312,11 +317,14 @@ namespace TorraRo.Service
             TorraRo.FiscalFiles.miSignResult results = null;
             TorraRo.Reports.miDocReport dr = new TorraRo.Reports.miDocReport();
             int copyCounter = 1;
+            // The data's own description, kept for the copies that come without one.
+            object dataCopyDescr = null;
             foreach (string copyDescr in copies)
             {
-                if (!string.IsNullOrEmpty(copyDescr))
+                if (!string.IsNullOrEmpty(copyDescr) || dataCopyDescr != null)
                 {
-                    ds.Tables["Company"].Rows[0]["CopyDescr"] = copyDescr;
+                    dataCopyDescr = dataCopyDescr ?? ds.Tables["Company"].Rows[0]["CopyDescr"];
+                    ds.Tables["Company"].Rows[0]["CopyDescr"] = string.IsNullOrEmpty(copyDescr) ? dataCopyDescr : copyDescr;
                 }
                 if (!string.IsNullOrEmpty(reprintReason))
                 {
@@ -364,7 +372,7 @@ namespace TorraRo.Service
                     }
 
                     // Αν η υπογραφή απέτυχε, η διαδικασία εκτύπωσης ματαιώνεται
-                    if ((copyCounter == 1 && results == null) || string.IsNullOrEmpty(results.Signature))
+                    if (results == null || string.IsNullOrEmpty(results.Signature))
                     {
                         throw new Exception(Resources.sErrorSignature + " " + serializedObj);
                     }
@@ -532,11 +540,11 @@ namespace TorraRo.Service
             };
             lock (_LockEft)
             {
-                if (command == "EFTSALE")
+                if (command.ToUpper() == "EFTSALE")
                 {
                     response = eftObj.Sale(request);
                 }
-                else if (command == "EFTREFUND")
+                else if (command.ToUpper() == "EFTREFUND")
                 {
                     response = eftObj.Refund(request);
                 }

@@ -92,14 +92,15 @@ namespace TorraRo.Tests
         }
 
         [Theory]
-        [InlineData(CardLink, miEftPosConnectionTypeEnum.Ethernet)]
-        [InlineData(CardLink, miEftPosConnectionTypeEnum.Serial)]
-        [InlineData(IngenicoNBG, miEftPosConnectionTypeEnum.Ethernet)]
-        [InlineData(EDPos, miEftPosConnectionTypeEnum.Ethernet)]
-        public void EftSaleAnswersTheApprovedResult(short kind, miEftPosConnectionTypeEnum connectionType)
+        [InlineData(CardLink, miEftPosConnectionTypeEnum.Ethernet, "EFTSALE")]
+        [InlineData(CardLink, miEftPosConnectionTypeEnum.Serial, "EFTSALE")]
+        [InlineData(IngenicoNBG, miEftPosConnectionTypeEnum.Ethernet, "EFTSALE")]
+        [InlineData(EDPos, miEftPosConnectionTypeEnum.Ethernet, "EFTSALE")]
+        [InlineData(EDPos, miEftPosConnectionTypeEnum.Ethernet, "eftSale")]
+        public void EftSaleAnswersTheApprovedResult(short kind, miEftPosConnectionTypeEnum connectionType, string command)
         {
             string provider = JsonConvert.SerializeObject(JsonConvert.SerializeObject(new ProviderData { Uid = "U1", Mark = 1, SignatureTimestamp = new DateTime(2024, 3, 5, 14, 7, 9), TotalAmount = 12.34m, ProviderId = "P1", Signature = "S1", TerminalID = "T1" }));
-            miEFTResult result = Result(Execute(Setting(kind, connectionType), "EFTSALE", "[\"12.34\",\"T1\"," + provider + ",\"5000\"]"));
+            miEFTResult result = Result(Execute(Setting(kind, connectionType), command, "[\"12.34\",\"T1\"," + provider + ",\"5000\"]"));
 
             Assert.True(result.Success, result.Error);
             Assert.Equal(12.34m, result.Amount);
