@@ -319,10 +319,13 @@ namespace TorraRo
             bool bRestartService = false;
             bool bAsFiscalCompany = false;
 
-            // Each check below writes to Setup as it passes. A cancel further down leaves the
-            // earlier fields already assigned on Setup, while the dialog stays open.
+            // Each check below writes to Setup as it passes. Each OK starts from a fresh copy of
+            // the saved settings, so a cancel further down leaves the caller's Setup, and the
+            // folders that the next OK compares, as they were.
             if (DialogResult == DialogResult.OK)
             {
+                this.Setup = miServiceHelper.GetSetup();
+
                 // An empty address cancels without a message. The Validating handler shows the
                 // error icon instead.
                 if (String.IsNullOrEmpty(ctrlServiceUrl.Text))

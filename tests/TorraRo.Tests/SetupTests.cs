@@ -43,7 +43,7 @@ namespace TorraRo.Tests
 
         [Theory]
         [InlineData("", "127.0.0.1", null)]
-        [InlineData("http://localhost:9999/", null, "tabEftSetup")]
+        [InlineData("http://localhost:9998/", null, "tabEftSetup")]
         public void SetupOKWithAnIncompleteSettingStaysOpenAndSavesNothing(string serviceUrl, string eftIpAddress, string messageCaptionOf)
         {
             miTorraRoSetup setup = new miTorraRoSetup { ServiceUrl = "http://localhost:9999/", LanguageCode = "en-US" };
@@ -51,10 +51,11 @@ namespace TorraRo.Tests
             TestFiles.SaveSetup(setup);
             string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(TestFiles.BaseDir, "TorraRo.cfg"));
 
+            miTorraRoSetup given = miServiceHelper.GetSetup();
             using (SetupF form = new SetupF())
             using (Timer timer = new Timer { Interval = 100 })
             {
-                form.Setup = miServiceHelper.GetSetup();
+                form.Setup = given;
                 form.Show();
                 string expectedCaption = messageCaptionOf == null ? null : form.Controls.Find(messageCaptionOf, true)[0].Text;
                 string messageCaption = null;
@@ -80,6 +81,8 @@ namespace TorraRo.Tests
                 form.Close();
             }
             Assert.Equal(saved, System.IO.File.ReadAllText(System.IO.Path.Combine(TestFiles.BaseDir, "TorraRo.cfg")));
+            // Nor does the Setup that the dialog was given keep the edits.
+            Assert.Equal("http://localhost:9999/", given.ServiceUrl);
         }
 
         [Fact]
