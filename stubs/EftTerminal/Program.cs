@@ -166,8 +166,6 @@ namespace EftTerminal
         {
             byte[] bytes = Encoding.UTF8.GetBytes(message.ToString(Formatting.None));
             stream.Write(bytes, 0, bytes.Length);
-            // The driver parses each read as one message, so they must not run together.
-            Thread.Sleep(50);
         }
 
         /// <summary>
