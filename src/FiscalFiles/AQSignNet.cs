@@ -254,6 +254,7 @@ namespace TorraRo.FiscalFiles
                         short resZErr = Convert.ToInt16(resAr[2]);
                         var retVal = GetUploadZFileErrorString(resErr, resZErr);
                         miFiscalHelper.AppendErrorLog("UploadTmpFiles", resErr.ToString() + " - " + retVal);
+                        sError = retVal;
                     }
                     else
                     {
@@ -348,6 +349,7 @@ namespace TorraRo.FiscalFiles
                         signRes.Atxt = reply.CreatedFiles[0];
                         signRes.Btxt = reply.CreatedFiles[1];
                         signRes.Etxt = reply.CreatedFiles[2];
+                        sError = string.Empty;
                         break;
                     }
 
@@ -484,7 +486,7 @@ namespace TorraRo.FiscalFiles
         }
 
         /// <summary>
-        /// The second argument is the last uploaded Z, shown in messages 3 and 4; unknown codes
+        /// The second argument is the last uploaded Z, shown in messages 3, 4 and 5; unknown codes
         /// give an empty string.
         /// </summary>
         private string GetUploadZFileErrorString(int errorCode, int lastUploadedZ)
@@ -505,7 +507,7 @@ namespace TorraRo.FiscalFiles
                     sRet = String.Format(Resources.sMissingPrevZ, lastUploadedZ);
                     break;
                 case 5:
-                    sRet = Resources.sMissingPrevZ;
+                    sRet = String.Format(Resources.sMissingPrevZ, lastUploadedZ);
                     break;
                 case 6:
                     sRet = Resources.sWrongEncryption;

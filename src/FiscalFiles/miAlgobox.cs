@@ -211,6 +211,7 @@ namespace TorraRo.FiscalFiles
                 };
                 miFiscalHelper.SaveTmpUploadInfo(uploadInfo);
             }
+            ReleaseDevice();
             return period;
         }
 

@@ -203,13 +203,16 @@ namespace nanoTaxDll.SignatureManager
             return results;
         }
 
+        /// <summary>
+        /// A failure reads "0;code;last uploaded Z", as in UploadAllZ.
+        /// </summary>
         public UploadTmpResult UploadTMP()
         {
+            Dictionary<string, string> state = ReadState();
             int code = UploadErrorCode();
             if (code != 0)
-                return new UploadTmpResult() { ErrMessage = UploadErrorText(code) };
+                return new UploadTmpResult() { ErrMessage = "0;" + code + ";" + state["LastUploadedZ"] };
 
-            Dictionary<string, string> state = ReadState();
             state["TmpLastUpload"] = DateTime.Now.ToString(DateFormat, CultureInfo.InvariantCulture);
             WriteValues("device.dat", state);
             return new UploadTmpResult() { TmpUploadIntervalMinutes = Int32.Parse(state["TmpInterval"]) };

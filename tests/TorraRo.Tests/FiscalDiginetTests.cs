@@ -208,7 +208,7 @@ namespace TorraRo.Tests
         }
 
         [Fact]
-        public void UploadSFile_WithoutKeyGivesWrongEncryption()
+        public void Uploads_WithoutKeyGiveWrongEncryption()
         {
             string sigDir;
             miFiscalSetting setting = NewSetting(out sigDir);
@@ -220,6 +220,10 @@ namespace TorraRo.Tests
             Assert.False(fiscal.UploadSFile(out sError, out sInfo));
             Assert.Equal(Resources.sWrongEncryption, sError);
             Assert.Equal(0, fiscal.GetZUploadInfos(out sError)[1].No);
+
+            // The TMP upload's coded error is reported too, though the call itself answers 1.
+            Assert.Equal(1, fiscal.UploadTmpFiles(out sError));
+            Assert.Equal(Resources.sWrongEncryption, sError);
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace TorraRo.Tests
         [Theory]
         [InlineData("sNoPrinterInChannel", 3, "3")]
         [InlineData("sDirNotExists", "/tmp/none\\", "/tmp/none\\")]
-        [InlineData("sMissingPrevZ", 41, null)]
+        [InlineData("sMissingPrevZ", 41, "41")]
         public void MessagesTakeTheArgumentsTheirCallersPass(string name, object argument, string expected)
         {
             foreach (CultureInfo culture in new[] { English, Greek })
@@ -63,11 +63,7 @@ namespace TorraRo.Tests
                 string raw = Resources.ResourceManager.GetString(name, culture);
                 string text = String.Format(raw, argument);
                 Assert.DoesNotContain("{", text);
-                // sMissingPrevZ is also shown unformatted, so it must hold no placeholder.
-                if (expected != null)
-                    Assert.Contains(expected, text);
-                else
-                    Assert.Equal(raw, text);
+                Assert.Contains(expected, text);
             }
         }
 
