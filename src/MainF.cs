@@ -598,7 +598,7 @@ namespace TorraRo
             bool bVerify = false;
             short? nFromZ = null;
             short? nToZ = null;
-            if (Setup.FiscalSetup.Kind == 1)
+            if (Setup.FiscalSetup.Kind == miFiscalHelper.FiscalKind_ALGOBOX)
             {
                 using (VerifyFilesF cpfDialog = new VerifyFilesF())
                 {
@@ -610,7 +610,7 @@ namespace TorraRo
                     }
                 }
             }
-            else if (Setup.FiscalSetup.Kind == 2)
+            else if (Setup.FiscalSetup.Kind == miFiscalHelper.FiscalKind_DIGINET)
             {
                 bVerify = true;
             }

@@ -57,9 +57,8 @@ namespace TorraRo
                             fiscal.InitDeviceParams("0", out str);
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        string mm = ex.Message;
                     }
                 }
 

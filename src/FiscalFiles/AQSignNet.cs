@@ -50,8 +50,7 @@ namespace TorraRo.FiscalFiles
             }
             catch (Exception e)
             {
-                var str = e.Message;
-                sError = str;
+                sError = e.Message;
                 return false;
             }
             
@@ -84,8 +83,8 @@ namespace TorraRo.FiscalFiles
                 var eData = GetEData(eLineObj);
                 try
                 {
-                    var s2s = System.IO.File.ReadAllText(filePath, Encoding.GetEncoding("iso-8859-7"));
-                    var resp = _sign.RequestSignature(s2s, eData);
+                    var textToSign = System.IO.File.ReadAllText(filePath, Encoding.GetEncoding("iso-8859-7"));
+                    var resp = _sign.RequestSignature(textToSign, eData);
                     // A null response also fails here, and ReplyCodeToString(null) then leaves
                     // sError null.
                     if (resp?.ReplyCode != ReplyCode.OK)
@@ -158,9 +157,9 @@ namespace TorraRo.FiscalFiles
                     miFiscalHelper.AppendErrorLog("IssueZReport", ((short)zObj.Success).ToString() + " - " + sError);
                 }
             }
-            catch (Exception exe)
+            catch (Exception ex)
             {
-                sError = exe.Message;
+                sError = ex.Message;
                 miFiscalHelper.AppendErrorLog("IssueZReport", sError);
             }
 
@@ -338,8 +337,8 @@ namespace TorraRo.FiscalFiles
                 {
                     SignatureReply reply = null;
                     var eData = GetEData(eLineObj);
-                    string solveToText = System.IO.File.ReadAllText(fileToSign, Encoding.GetEncoding("iso-8859-7"));
-                    reply = _sign.RequestSignature(solveToText, eData);
+                    string textToSign = System.IO.File.ReadAllText(fileToSign, Encoding.GetEncoding("iso-8859-7"));
+                    reply = _sign.RequestSignature(textToSign, eData);
 
                     if (reply != null && reply.ReplyCode == ReplyCode.OK)
                     {
@@ -455,8 +454,8 @@ namespace TorraRo.FiscalFiles
 
             if (!String.IsNullOrEmpty(eLineObj.CanceledInvoiceType))
             {
-                string cancU = eLineObj.CanceledDocSeries.Replace(" ", "").Replace("-", "");
-                receiptSeriesType = receiptSeriesType + "#" + eLineObj.CanceledInvoiceType + "#" + eLineObj.CanceledDocNumber + "#" + cancU;
+                string canceledSeries = eLineObj.CanceledDocSeries.Replace(" ", "").Replace("-", "");
+                receiptSeriesType = receiptSeriesType + "#" + eLineObj.CanceledInvoiceType + "#" + eLineObj.CanceledDocNumber + "#" + canceledSeries;
             }
 
             var iso = Encoding.GetEncoding("iso-8859-7");

@@ -249,9 +249,8 @@ namespace TorraRo.FiscalFiles
 
                     bResult = true;
                 }
-                catch (Exception exc)
+                catch (Exception)
                 {
-                    string sMessage = exc.Message;
                 }
             }
             return bResult;
@@ -343,9 +342,8 @@ namespace TorraRo.FiscalFiles
                     _AlgoBoxType = GetAlgoBoxType();
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string sMessage = exc.Message;
                 sError = Resources.sFiscalNotRegistered;
             }
 
@@ -360,8 +358,7 @@ namespace TorraRo.FiscalFiles
             }
             catch (Exception ex)
             {
-                string msg = ex.Message;
-                sError = msg;
+                sError = ex.Message;
                 return false;
             }
 
@@ -384,7 +381,7 @@ namespace TorraRo.FiscalFiles
 
             // Signs a generated test file only when requested and a TIN is given. zNum from
             // signing then decides the result.
-            if (checkSignature == true && !string.IsNullOrEmpty(sTin))
+            if (checkSignature && !string.IsNullOrEmpty(sTin))
             {
                 target.createTaxFiles = true;
                 target.sendTaxFiles = false;
@@ -398,7 +395,6 @@ namespace TorraRo.FiscalFiles
                 // exist.
                 File.AppendAllText(testTextFile, sText, encoding);
 
-                string sEL = Encoding.UTF8.GetString(encoding.GetBytes("ΛΟΙΠΑ ΣΤΟΙΧΕΙΑ"));
                 miFiscalELine eLines = new miFiscalELine();
                 eLines.TIN = sTin;
                 eLines.CustomerTIN = "000000000";
@@ -519,9 +515,8 @@ namespace TorraRo.FiscalFiles
                     _AlgoBoxType = GetAlgoBoxType();
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                string sMessage = exc.Message;
                 sError = Resources.sFiscalNotRegistered;
             }
 

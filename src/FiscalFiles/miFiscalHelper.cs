@@ -24,10 +24,10 @@ namespace TorraRo.FiscalFiles
 
             switch (fiscalSettings.Kind)
             {
-                case 1:
+                case FiscalKind_ALGOBOX:
                     fiscalObj = new miAlgobox(fiscalSettings);
                     break;
-                case 2:
+                case FiscalKind_DIGINET:
                     fiscalObj = new AQSignNet(fiscalSettings);
                     break;
                 default:
@@ -58,11 +58,11 @@ namespace TorraRo.FiscalFiles
         {
             string errorFile = Path.ChangeExtension(fileToSign, ".err");
 
-            string s2w = string.Format("Retry {0}: {1} - {2}", retryNo, errorCode, errorString);
+            string line = string.Format("Retry {0}: {1} - {2}", retryNo, errorCode, errorString);
             if (retryNo > 0)
-                s2w = Environment.NewLine + s2w;
+                line = Environment.NewLine + line;
 
-            File.AppendAllText(errorFile, s2w);
+            File.AppendAllText(errorFile, line);
         }
 
         public static string TmpUploadFile
@@ -78,10 +78,10 @@ namespace TorraRo.FiscalFiles
         /// </summary>
         public static void SaveTmpUploadInfo(miFiscalTmpUploadInfo info)
         {
-            XmlSerializer sSettingsSerializer = new XmlSerializer(typeof(miFiscalTmpUploadInfo));
+            XmlSerializer serializer = new XmlSerializer(typeof(miFiscalTmpUploadInfo));
             using (FileStream outFile = new FileStream(TmpUploadFile, FileMode.Create))
             {
-                sSettingsSerializer.Serialize(outFile, info);
+                serializer.Serialize(outFile, info);
             }
         }
         /// <summary>
@@ -92,14 +92,14 @@ namespace TorraRo.FiscalFiles
         {
             string sFileName = TmpUploadFile;
             miFiscalTmpUploadInfo info = null;
-            XmlSerializer sSettingsSerializer = new XmlSerializer(typeof(miFiscalTmpUploadInfo));
+            XmlSerializer serializer = new XmlSerializer(typeof(miFiscalTmpUploadInfo));
 
             if (!File.Exists(sFileName))
             {
                 info = new miFiscalTmpUploadInfo();
                 using (FileStream outFile = new FileStream(sFileName, FileMode.Create))
                 {
-                    sSettingsSerializer.Serialize(outFile, info);
+                    serializer.Serialize(outFile, info);
                 }
             }
             else
@@ -108,7 +108,7 @@ namespace TorraRo.FiscalFiles
                 {
                     using (FileStream inFile = new FileStream(sFileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                     {
-                        info = (miFiscalTmpUploadInfo)sSettingsSerializer.Deserialize(inFile);
+                        info = (miFiscalTmpUploadInfo)serializer.Deserialize(inFile);
                         inFile.Close();
                     }
                 }
