@@ -13,9 +13,8 @@ namespace TorraRo.Efts
 	internal class miCardlink : ImiEftMethods
 	{
 		/// <summary>
-		/// Relative path to the native library, resolved against the process's DLL search path. The
-		/// DllImport attributes below repeat the literal instead of using this constant, so a
-		/// change here does not move them.
+		/// Relative path to the native library, resolved against the process's DLL search path, for
+		/// the DllImport attributes below.
 		/// </summary>
 		private const string CardlinkDLL = "3rdParty\\EcrDll.dll";
 
@@ -291,25 +290,25 @@ namespace TorraRo.Efts
 		/// init10 is declared but never called in this class. Ethernet connections go through
 		/// fullInit10 so that a log directory can be passed.
 		/// </summary>
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern void init10(ref StringBuilder host, int port, bool flag);
 
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern void fullInit10(ref StringBuilder host, int port, bool flag, ref StringBuilder logDir);
 
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern void comInit10(ref StringBuilder port, int speed, int parity, int stopBits, int biteSize, bool flag, ref StringBuilder logDir);
 
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern void destroy();
 
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern bool sale10(ref StringBuilder sessionId, ref StringBuilder msgType, ref StringBuilder msgCode, ref StringBuilder uniqueTxnId, ref StringBuilder amount, int amountLen, ref StringBuilder msgOpt, ref StringBuilder roomNumber, ref StringBuilder checkoutDate, ref StringBuilder agreementNum, ref StringBuilder agreementDate, ref StringBuilder organizationCode, ref StringBuilder tlvData, int tlvDataLen, ref StringBuilder go4moreProducts, ref StringBuilder sessionIdResp, ref StringBuilder msgTypeResp, ref StringBuilder msgCodeResp, ref StringBuilder respCodeResp, ref StringBuilder respMessageResp, ref StringBuilder cardTypeResp, ref StringBuilder accNumResp, ref StringBuilder refNumResp, ref StringBuilder authCodeResp, ref StringBuilder batchNumResp, ref StringBuilder amountResp, ref StringBuilder msgOptResp, ref StringBuilder tipAmountResp, ref StringBuilder foreignAmountResp, ref StringBuilder foreignCurrencyCodeResp, ref StringBuilder exchangeRateInclMarkupResp, ref StringBuilder dccMarkupPercentageResp, ref StringBuilder dccExchangeDateOfRatetResp, ref StringBuilder eftTidResp, ref StringBuilder tlvDataResp, ref StringBuilder go4moreProductsResp);
 
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern bool fullVoid10(ref StringBuilder sessionId, ref StringBuilder msgType, ref StringBuilder msgCode, ref StringBuilder uniqueTxnId, ref StringBuilder amount, ref StringBuilder refNum, ref StringBuilder pan, ref StringBuilder expirationDate, ref StringBuilder cvv2cvc2, ref StringBuilder token, ref StringBuilder orgCategory, ref StringBuilder tlvData, ref StringBuilder sessionIdResp, ref StringBuilder msgTypeResp, ref StringBuilder msgCodeResp, ref StringBuilder respCodeResp, ref StringBuilder respMessageResp, ref StringBuilder cardTypeResp, ref StringBuilder accNumResp, ref StringBuilder refNumResp, ref StringBuilder authCodeResp, ref StringBuilder batchNumResp, ref StringBuilder eftTidResp, ref StringBuilder tokenResp, ref StringBuilder tlvDataResp);
 
-		[DllImport("3rdParty\\EcrDll.dll", CharSet = CharSet.Ansi)]
+		[DllImport(CardlinkDLL, CharSet = CharSet.Ansi)]
 		public static extern bool refund10(ref StringBuilder sessionId, ref StringBuilder msgType, ref StringBuilder msgCode, ref StringBuilder uniqueTxnId, ref StringBuilder amount, int amountLen, ref StringBuilder msgOpt, ref StringBuilder roomNumber, ref StringBuilder checkoutDate, ref StringBuilder agreementNum, ref StringBuilder agreementDate, ref StringBuilder organizationCode, ref StringBuilder tlvData, int tlvDataLen, ref StringBuilder go4moreProducts, ref StringBuilder sessionIdResp, ref StringBuilder msgTypeResp, ref StringBuilder msgCodeResp, ref StringBuilder respCodeResp, ref StringBuilder respMessageResp, ref StringBuilder cardTypeResp, ref StringBuilder accNumResp, ref StringBuilder refNumResp, ref StringBuilder authCodeResp, ref StringBuilder batchNumResp, ref StringBuilder amountResp, ref StringBuilder msgOptResp, ref StringBuilder foreignAmountResp, ref StringBuilder foreignCurrencyCodeResp, ref StringBuilder exchangeRateInclMarkupResp, ref StringBuilder eftTidResp, ref StringBuilder tlvDataResp, ref StringBuilder go4moreProductsResp);
 
         /// <summary>
@@ -327,16 +326,16 @@ namespace TorraRo.Efts
                 case miEftPosConnectionTypeEnum.Serial:
                     // Serial ports are addressed by name, built from the ComPort setting. For
                     // example, ComPort 3 gives "COM3".
-                    StringBuilder str = new StringBuilder("COM" + _Settings.ComPort.ToString());
+                    StringBuilder portName = new StringBuilder("COM" + _Settings.ComPort.ToString());
                     // The enum and short values widen to the native int parameters. The parity
                     // value is always that of the unset field.
-                    comInit10(ref str, _BaudRate, (short)_Parity, (short)_StopBits, _DataBits, false, ref directory);
+                    comInit10(ref portName, _BaudRate, (short)_Parity, (short)_StopBits, _DataBits, false, ref directory);
                     break;
                 case miEftPosConnectionTypeEnum.Ethernet:
-                    StringBuilder str1 = new StringBuilder(_Settings.IPAddress);
+                    StringBuilder host = new StringBuilder(_Settings.IPAddress);
                     // The Ethernet path passes true for the flag, while the serial path passes
                     // false.
-                    fullInit10(ref str1, _Settings.Port, true, ref directory);
+                    fullInit10(ref host, _Settings.Port, true, ref directory);
                     break;
             }
         }
@@ -362,7 +361,7 @@ namespace TorraRo.Efts
             // their defaults.
             miEFTSaleRequest request = new miEFTSaleRequest
             {
-                Amount = (decimal)0.01,
+                Amount = 0.01m,
             };
 
             miEFTResult ret = Sale(request);
@@ -398,7 +397,7 @@ namespace TorraRo.Efts
                     // A sale counts as approved only when the native call returns true and the
                     // response code is exactly "00". A padded or partly filled code such as "0 "
                     // does not match.
-                    if (sale10(ref cardlinkeSaleRequest.sessionID, ref cardlinkeSaleRequest.msgType, ref cardlinkeSaleRequest.msgCode, ref cardlinkeSaleRequest.uniqueTxnId, ref cardlinkeSaleRequest.amount, (int)cardlinkeSaleRequest.amount.Length, ref cardlinkeSaleRequest.msgOpt, ref cardlinkeSaleRequest.roomNumber, ref cardlinkeSaleRequest.checkoutDate, ref cardlinkeSaleRequest.agreementNum, ref cardlinkeSaleRequest.agreementDate, ref cardlinkeSaleRequest.organizationCode, ref cardlinkeSaleRequest.tlvData, (int)cardlinkeSaleRequest.tlvData.Length, ref cardlinkeSaleRequest.go4moreProducts, ref cardlinkSaleResponse.sessionIdResp, ref cardlinkSaleResponse.msgTypeResp, ref cardlinkSaleResponse.msgCodeResp, ref cardlinkSaleResponse.respCodeResp, ref cardlinkSaleResponse.respMessageResp, ref cardlinkSaleResponse.cardTypeResp, ref cardlinkSaleResponse.accNumResp, ref cardlinkSaleResponse.refNumResp, ref cardlinkSaleResponse.authCodeResp, ref cardlinkSaleResponse.batchNumResp, ref cardlinkSaleResponse.amountResp, ref cardlinkSaleResponse.msgOptResp, ref cardlinkSaleResponse.tipAmountResp, ref cardlinkSaleResponse.foreignAmountResp, ref cardlinkSaleResponse.foreignCurrencyCodeResp, ref cardlinkSaleResponse.exchangeRateInclMarkupResp, ref cardlinkSaleResponse.dccMarkupPercentageResp, ref cardlinkSaleResponse.dccExchangeDateOfRatetResp, ref cardlinkSaleResponse.eftTidResp, ref cardlinkSaleResponse.tlvDataResp, ref cardlinkSaleResponse.go4moreProductsResp) && cardlinkSaleResponse.respCodeResp.ToString() == "00")
+                    if (sale10(ref cardlinkeSaleRequest.sessionID, ref cardlinkeSaleRequest.msgType, ref cardlinkeSaleRequest.msgCode, ref cardlinkeSaleRequest.uniqueTxnId, ref cardlinkeSaleRequest.amount, cardlinkeSaleRequest.amount.Length, ref cardlinkeSaleRequest.msgOpt, ref cardlinkeSaleRequest.roomNumber, ref cardlinkeSaleRequest.checkoutDate, ref cardlinkeSaleRequest.agreementNum, ref cardlinkeSaleRequest.agreementDate, ref cardlinkeSaleRequest.organizationCode, ref cardlinkeSaleRequest.tlvData, cardlinkeSaleRequest.tlvData.Length, ref cardlinkeSaleRequest.go4moreProducts, ref cardlinkSaleResponse.sessionIdResp, ref cardlinkSaleResponse.msgTypeResp, ref cardlinkSaleResponse.msgCodeResp, ref cardlinkSaleResponse.respCodeResp, ref cardlinkSaleResponse.respMessageResp, ref cardlinkSaleResponse.cardTypeResp, ref cardlinkSaleResponse.accNumResp, ref cardlinkSaleResponse.refNumResp, ref cardlinkSaleResponse.authCodeResp, ref cardlinkSaleResponse.batchNumResp, ref cardlinkSaleResponse.amountResp, ref cardlinkSaleResponse.msgOptResp, ref cardlinkSaleResponse.tipAmountResp, ref cardlinkSaleResponse.foreignAmountResp, ref cardlinkSaleResponse.foreignCurrencyCodeResp, ref cardlinkSaleResponse.exchangeRateInclMarkupResp, ref cardlinkSaleResponse.dccMarkupPercentageResp, ref cardlinkSaleResponse.dccExchangeDateOfRatetResp, ref cardlinkSaleResponse.eftTidResp, ref cardlinkSaleResponse.tlvDataResp, ref cardlinkSaleResponse.go4moreProductsResp) && cardlinkSaleResponse.respCodeResp.ToString() == "00")
                     {
                         omiEFTResult.Success = true;
                         // The reported TransID is the ID that was sent to the terminal, not the
@@ -426,13 +425,13 @@ namespace TorraRo.Efts
                         // A code that is blank after trimming means the terminal never filled the
                         // buffer, which is reported as a communication failure. Any other code is
                         // shown together with the terminal's message.
-                        string str = Convert.ToString(cardlinkSaleResponse.respCodeResp);
-                        if (!string.IsNullOrEmpty(str))
+                        string respCode = Convert.ToString(cardlinkSaleResponse.respCodeResp);
+                        if (!string.IsNullOrEmpty(respCode))
                         {
-                            str = str.Trim();
+                            respCode = respCode.Trim();
                         }
 
-                        if (string.IsNullOrEmpty(str))
+                        if (string.IsNullOrEmpty(respCode))
                         {
                             omiEFTResult.Error = Resources.sEftUnableToCommunicate;
                         }
@@ -496,13 +495,13 @@ namespace TorraRo.Efts
                     {
                         omiEFTResult.Success = false;
                         omiEFTResult.TransID = cardlinkeFullVoidRequest.uniqueTxnId.ToString();
-                        string str = Convert.ToString(cardlinkFullVoidResponse.respCodeResp);
-                        if (!string.IsNullOrEmpty(str))
+                        string respCode = Convert.ToString(cardlinkFullVoidResponse.respCodeResp);
+                        if (!string.IsNullOrEmpty(respCode))
                         {
-                            str = str.Trim();
+                            respCode = respCode.Trim();
                         }
 
-                        if (string.IsNullOrEmpty(str))
+                        if (string.IsNullOrEmpty(respCode))
                         {
                             omiEFTResult.Error = Resources.sEftUnableToCommunicate;
                         }
@@ -542,7 +541,7 @@ namespace TorraRo.Efts
                 {
                     // Approval is true plus a response code of "00". The argument order must match
                     // the refund10 import exactly, because parameters are matched by position.
-                    if (refund10(ref cardlinkeRefundRequest.sessionID, ref cardlinkeRefundRequest.msgType, ref cardlinkeRefundRequest.msgCode, ref cardlinkeRefundRequest.uniqueTxnId, ref cardlinkeRefundRequest.amount, (int)cardlinkeRefundRequest.amount.Length, ref cardlinkeRefundRequest.msgOpt, ref cardlinkeRefundRequest.roomNumber, ref cardlinkeRefundRequest.checkoutDate, ref cardlinkeRefundRequest.agreementNum, ref cardlinkeRefundRequest.agreementDate, ref cardlinkeRefundRequest.organizationCode, ref cardlinkeRefundRequest.tlvData, (int)cardlinkeRefundRequest.tlvData.Length, ref cardlinkeRefundRequest.go4moreProducts, ref cardlinkRefundResponse.sessionIdResp, ref cardlinkRefundResponse.msgTypeResp, ref cardlinkRefundResponse.msgCodeResp, ref cardlinkRefundResponse.respCodeResp, ref cardlinkRefundResponse.respMessageResp, ref cardlinkRefundResponse.cardTypeResp, ref cardlinkRefundResponse.accNumResp, ref cardlinkRefundResponse.refNumResp, ref cardlinkRefundResponse.authCodeResp, ref cardlinkRefundResponse.batchNumResp, ref cardlinkRefundResponse.amountResp, ref cardlinkRefundResponse.msgOptResp, ref cardlinkRefundResponse.foreignAmountResp, ref cardlinkRefundResponse.foreignCurrencyCodeResp, ref cardlinkRefundResponse.exchangeRateInclMarkupResp, ref cardlinkRefundResponse.eftTidResp, ref cardlinkRefundResponse.tlvDataResp, ref cardlinkRefundResponse.go4moreProductsResp) && cardlinkRefundResponse.respCodeResp.ToString() == "00")
+                    if (refund10(ref cardlinkeRefundRequest.sessionID, ref cardlinkeRefundRequest.msgType, ref cardlinkeRefundRequest.msgCode, ref cardlinkeRefundRequest.uniqueTxnId, ref cardlinkeRefundRequest.amount, cardlinkeRefundRequest.amount.Length, ref cardlinkeRefundRequest.msgOpt, ref cardlinkeRefundRequest.roomNumber, ref cardlinkeRefundRequest.checkoutDate, ref cardlinkeRefundRequest.agreementNum, ref cardlinkeRefundRequest.agreementDate, ref cardlinkeRefundRequest.organizationCode, ref cardlinkeRefundRequest.tlvData, cardlinkeRefundRequest.tlvData.Length, ref cardlinkeRefundRequest.go4moreProducts, ref cardlinkRefundResponse.sessionIdResp, ref cardlinkRefundResponse.msgTypeResp, ref cardlinkRefundResponse.msgCodeResp, ref cardlinkRefundResponse.respCodeResp, ref cardlinkRefundResponse.respMessageResp, ref cardlinkRefundResponse.cardTypeResp, ref cardlinkRefundResponse.accNumResp, ref cardlinkRefundResponse.refNumResp, ref cardlinkRefundResponse.authCodeResp, ref cardlinkRefundResponse.batchNumResp, ref cardlinkRefundResponse.amountResp, ref cardlinkRefundResponse.msgOptResp, ref cardlinkRefundResponse.foreignAmountResp, ref cardlinkRefundResponse.foreignCurrencyCodeResp, ref cardlinkRefundResponse.exchangeRateInclMarkupResp, ref cardlinkRefundResponse.eftTidResp, ref cardlinkRefundResponse.tlvDataResp, ref cardlinkRefundResponse.go4moreProductsResp) && cardlinkRefundResponse.respCodeResp.ToString() == "00")
                     {
                         omiEFTResult.Success = true;
                         omiEFTResult.TransID = cardlinkeRefundRequest.uniqueTxnId.ToString();
@@ -559,13 +558,13 @@ namespace TorraRo.Efts
                     {
                         omiEFTResult.Success = false;
                         omiEFTResult.TransID = cardlinkeRefundRequest.uniqueTxnId.ToString();
-                        string str = Convert.ToString(cardlinkRefundResponse.respCodeResp);
-                        if (!string.IsNullOrEmpty(str))
+                        string respCode = Convert.ToString(cardlinkRefundResponse.respCodeResp);
+                        if (!string.IsNullOrEmpty(respCode))
                         {
-                            str = str.Trim();
+                            respCode = respCode.Trim();
                         }
 
-                        if (string.IsNullOrEmpty(str))
+                        if (string.IsNullOrEmpty(respCode))
                         {
                             omiEFTResult.Error = Resources.sEftUnableToCommunicate;
                         }

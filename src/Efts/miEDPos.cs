@@ -282,8 +282,8 @@ namespace TorraRo.Efts
                 // exchange.
                 stream.ReadTimeout = timeOut;
 
-                string xm = JsonConvert.SerializeObject(request, GetJsonSerializerSettings());
-                byte[] byteStreamOut = Encoding.UTF8.GetBytes(xm);
+                string json = JsonConvert.SerializeObject(request, GetJsonSerializerSettings());
+                byte[] byteStreamOut = Encoding.UTF8.GetBytes(json);
                 stream.Write(byteStreamOut, 0, byteStreamOut.Length);
 
                 JsonTextReader responseReader = new JsonTextReader(new StreamReader(stream, Encoding.UTF8)) { SupportMultipleContent = true };
@@ -379,7 +379,7 @@ namespace TorraRo.Efts
                 {
                     // 180000 ms is 3 minutes.
                     _client.ReceiveTimeout = 180000;
-                    _client.Connect(_settings.IPAddress, (int)_settings.Port);
+                    _client.Connect(_settings.IPAddress, _settings.Port);
                 }
                 catch (ObjectDisposedException)
                 {

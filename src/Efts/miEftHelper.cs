@@ -37,10 +37,10 @@ namespace TorraRo.Efts
         /// </summary>
         public static string NumToStr(decimal value)
         {
-            const string iso4217 = ".";
+            const string decimalSeparator = ".";
             NumberFormatInfo nfi = new NumberFormatInfo
             {
-                NumberDecimalSeparator = iso4217
+                NumberDecimalSeparator = decimalSeparator
             };
             return string.Format(nfi, @"{0:0.00}", value);
         }

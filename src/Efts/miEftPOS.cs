@@ -254,21 +254,21 @@ namespace TorraRo.Efts
 		/// </summary>
 		public static string TransactionPrefix(this miIngenicoNBGTransactionRequest request)
 		{
-			string empty = string.Empty;
+			string prefix = string.Empty;
 			switch (request.TransType)
 			{
 				case miIngenicoNBGTransactionType.Sale:
-					empty = "A";
+					prefix = "A";
 					break;
 				case miIngenicoNBGTransactionType.Refund:
-					empty = "Z";
+					prefix = "Z";
 					break;
 				case miIngenicoNBGTransactionType.Void:
-					empty = "V";
+					prefix = "V";
 					break;
 			}
 
-			return empty;
+			return prefix;
 		}
 
 		/// <summary>
