@@ -106,11 +106,11 @@ namespace TorraRo
 
             ctrlServiceUrl.Text = Setup.ServiceUrl;
             ctrlLogLevel.SelectedIndex = this._LogLevels.FindIndex(p => p.ID == Convert.ToString(Setup.LogLevel));
-            ctrlLanguage.SelectedIndex = this._Langs.FindIndex(p => p.ID == Convert.ToString(Setup.LanguageCode));
+            ctrlLanguage.SelectedIndex = this._Langs.FindIndex(p => p.ID == Setup.LanguageCode);
 
             // Kind is stored as a short. Its string form, for example "-1" or "2", is matched
             // against the item IDs.
-            ctrlFiscalkind.SelectedIndex = this._FiscalKinds.FindIndex(p => p.ID == Convert.ToString(Convert.ToInt16(Setup.FiscalSetup.Kind)));
+            ctrlFiscalkind.SelectedIndex = this._FiscalKinds.FindIndex(p => p.ID == Convert.ToString(Setup.FiscalSetup.Kind));
 
             ctrlFiscalSerial.Text = Setup.FiscalSetup.SerialNo;
             ctrlFiscalActKey.Text = Setup.FiscalSetup.ActivationKey;
@@ -153,7 +153,7 @@ namespace TorraRo
                 ctrlFiscalSerialPort.Enabled = true;
             }
 
-            ctrlEftDeviceType.SelectedIndex = this._EftKinds.FindIndex(p => p.ID == Convert.ToString(Convert.ToInt16(Setup.EftSetup.Kind)));
+            ctrlEftDeviceType.SelectedIndex = this._EftKinds.FindIndex(p => p.ID == Convert.ToString(Setup.EftSetup.Kind));
             // The EFT connection-type handler fires here as well, clearing IP and port for Serial.
             // That is why IP, port and COM port are loaded afterwards.
             ctrlEftConType.SelectedIndex = this._ConTypes.FindIndex(p => p.ID == Convert.ToString(Convert.ToInt16(Setup.EftSetup.ConnectionType)));

@@ -12,7 +12,7 @@ namespace TorraRo
         public miTorraRoSetup()
         {
             LanguageCode = "el-GR";
-            LogLevel = (short)0;
+            LogLevel = 0;
             ServiceUrl = "http://localhost:9871/";
             FiscalSetup = new FiscalFiles.miFiscalSetting();
             PrintingChannels = new List<miPrintingChannel>();

@@ -60,13 +60,13 @@ namespace TorraRo
 
             writer.WritePropertyName("ExtendedProperties");
             writer.WriteStartArray();
-            foreach (System.Collections.DictionaryEntry key in ds.ExtendedProperties)
+            foreach (System.Collections.DictionaryEntry entry in ds.ExtendedProperties)
             {
                 writer.WriteStartObject();
                 writer.WritePropertyName("Key");
-                serializer.Serialize(writer, key.Key);
+                serializer.Serialize(writer, entry.Key);
                 writer.WritePropertyName("Value");
-                serializer.Serialize(writer, key.Value);
+                serializer.Serialize(writer, entry.Value);
 
                 writer.WriteEndObject();
             }

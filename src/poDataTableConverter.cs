@@ -189,8 +189,8 @@ namespace TorraRo
                 }
                 else
                 {
-                    object dynamic = (reader.Value == null) ? DBNull.Value : (serializer.Deserialize(reader, column.DataType) ?? DBNull.Value);
-                    dr[propertyName] = dynamic;
+                    object value = (reader.Value == null) ? DBNull.Value : (serializer.Deserialize(reader, column.DataType) ?? DBNull.Value);
+                    dr[propertyName] = value;
                 }
 
                 poJsonReaderExtensions.ReadAndAssert(reader);

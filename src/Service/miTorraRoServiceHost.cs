@@ -30,10 +30,6 @@ namespace TorraRo.Service
             string[] objParams = miServiceHelper.JsonDeserializeObject<string[]>(args, null);
             if (commandName.ToUpper() == "HELLO")
             {
-                if (objParams != null && objParams.Length > 0)
-                {
-                    string appName = objParams[0];
-                }
                 resp.Result = Application.ProductVersion;
                 resp.OK = true;
             }
@@ -216,8 +212,8 @@ namespace TorraRo.Service
                     resp.Error = "Invalid arguments in PAIRINGREQUEST";
                     return resp;
                 }
-                int msgKind = Convert.ToInt32(objParams[0]);
-                string AMC = Convert.ToString(objParams[1]);
+                int timeout = Convert.ToInt32(objParams[0]);
+                string provider = Convert.ToString(objParams[1]);
                 try
                 {
 
@@ -225,7 +221,7 @@ namespace TorraRo.Service
                     miTorraRoSetup setupStructure = miServiceHelper.GetSetup();
 
                     // validate dll request
-                    if (setupStructure.EftSetup.Kind != 2) // 2: EDPS
+                    if (setupStructure.EftSetup.Kind != Efts.miEftPosSetting.EftKind.EDPos)
                     {
                         resp.OK = false;
                         resp.Error = Resources.sEftDeviceOnlyEdps;
@@ -236,11 +232,11 @@ namespace TorraRo.Service
                     SetCulture(setupStructure.LanguageCode);
 
                     Efts.miEDPos edp = new Efts.miEDPos(setupStructure.EftSetup);
-                    string erroeMessage = null;
-                    resp.Result = edp.PairDevice(msgKind, AMC, out erroeMessage);
+                    string errorMessage = null;
+                    resp.Result = edp.PairDevice(timeout, provider, out errorMessage);
                     if (string.IsNullOrEmpty(resp.Result))
                     {
-                        resp.Error = erroeMessage;
+                        resp.Error = errorMessage;
                         resp.OK = false;
                     }
                     else
@@ -364,7 +360,7 @@ namespace TorraRo.Service
                     // Δημιουργία κειμένου υπογραφής
                     string signText = dr.GetTextToSign(ds, reportFRX, setupStructure.FiscalSetup.CompanyFiscalText);
                     string serializedObj = string.Empty;
-                    // Υπογραφήή 
+                    // Υπογραφή
                     TorraRo.FiscalFiles.ImiFiscalMethods fiscalObj = TorraRo.FiscalFiles.miFiscalHelper.CreateFiscal(setupStructure.FiscalSetup);
                     lock (_LockFiscal)
                     {
@@ -386,7 +382,7 @@ namespace TorraRo.Service
                 dr.PrintSignedDocument(ds, reportFRX, results, printerName);
 
                 // Επιστροφή αποτελεσμάτων υπογραφής
-                if (isFiscal && results != null && copyCounter == 1 && string.IsNullOrEmpty(reprintReason) && results != null)
+                if (isFiscal && results != null && copyCounter == 1 && string.IsNullOrEmpty(reprintReason))
                 {
                     FiscalFiles.miFiscalResult fr = new FiscalFiles.miFiscalResult()
                     {
@@ -472,8 +468,6 @@ namespace TorraRo.Service
             {
                 throw new Exception(Resources.sInvalidPrintChannel);
             }
-
-            string tempFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Temp");
 
             if (!filename.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase))
             {
